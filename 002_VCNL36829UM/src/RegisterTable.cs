@@ -135,6 +135,10 @@ namespace VCNL36829UM
         public static class PS_CANC
         {
             public static Command_Code Address { get { return Command_Code.PS_CANC; } }
+            public static class Low
+            {
+                public enum PS_OFFSET_EN { PS_OFFSET_EN = 0x80, PS_OFFSET_DIS = 0 };
+            }
         }
 
         public static class PS_DATA
@@ -151,6 +155,11 @@ namespace VCNL36829UM
         {
             public static Command_Code Address { get { return Command_Code.ID; } }
         }
+
+        /// <summary>
+        /// The two sensors' I2C addresses.
+        /// </summary>
+        public enum SLAVE_ADDRESS_STATE { SLAVE_ADDRESS_0X60 = 0x60, SLAVE_ADDRESS_0X51 = 0x51 };
 
         /// <summary>
         /// Command codes are register addresses and are not contiguous: 0x07 is skipped, and the

@@ -39,7 +39,7 @@ namespace VCNL36829UM.ChartProvider
         /// Both sensor streams are merged, and each value is tagged with its slave address so the
         /// chart can route it to the right series.
         /// </summary>
-        public IObservable<(string Product, string Slave, ushort Value)> GetDataStream()
+        public IObservable<(string device, string operation, ushort value)> GetDataStream()
         {
             return Observable.Merge(
                 _sensorControlService.Sensor0x60PsStream.Select(data => (ProductName, "0x60", data)),

@@ -88,6 +88,12 @@ public class ProxSensor : SensorBase<RegisterTable>
     public void SET_PS_SC(RegisterTable.PS_CONF4.High.PS_SC SunlightBit)
         => WriteRegister((byte)SunlightBit, nameof(SET_PS_SC));
 
+    /// <summary>
+    /// Written under the field name PS_OFFSET_EN, the enum that holds the bit in PS_CANC's low byte.
+    /// </summary>
+    public void SET_PS_OFFSET_SELFTEST(RegisterTable.PS_CANC.Low.PS_OFFSET_EN offset)
+        => WriteRegister((byte)offset, "PS_OFFSET_EN");
+
     // Proximity Load Average Parameters - fixed value
     public void SET_PS_AVG()
         => WriteRegister16((byte)RegisterTable.PS_CONF5.Address, 0b10100000, 0x00);

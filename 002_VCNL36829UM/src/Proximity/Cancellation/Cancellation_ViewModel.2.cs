@@ -9,15 +9,8 @@ namespace VCNL36829UM.Proximity.Cancellation
 {
     public partial class Cancellation_ViewModel : ViewModelBase
     {
-        private readonly ProxSensor _prox;
-
         [ObservableProperty]
         private double _cancellationValue = 0;
-
-        public Cancellation_ViewModel(ProxSensor prox)
-        {
-            _prox = prox ?? throw new ArgumentNullException(nameof(prox));
-        }
 
         [RelayCommand]
         private void EnterCancellation()

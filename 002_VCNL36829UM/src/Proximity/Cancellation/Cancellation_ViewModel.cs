@@ -18,8 +18,7 @@ namespace VCNL36829UM.Proximity.Cancellation
         [ObservableProperty]
         public bool _isPSOFFSETSelected;
         /// <summary>
-        /// Offset sent by EnterCancellation. The view lets only digits be typed, so a minus sign
-        /// cannot be entered by keyboard.
+        /// Not sent to the sensor: EnterCancellation writes CancellationValue.
         /// </summary>
         [ObservableProperty]
         public int _IsCancellationValue=0;
@@ -36,8 +35,8 @@ namespace VCNL36829UM.Proximity.Cancellation
             if (_prox == null) return;
 
             // Both keys go through the same setter, each passing the opposite register value.
-            _actions["PS_OFFSET_EN"] = () => _prox.SET_PS_OFFSET_SELFTEST(RegisterTable.CANC.Low.PS_OFFSET_EN.PS_OFFSET_EN);
-            _actions["PS_OFFSET_DIS"] = ()=> _prox.SET_PS_OFFSET_SELFTEST(RegisterTable.CANC.Low.PS_OFFSET_EN.PS_OFFSET_DIS);
+            _actions["PS_OFFSET_EN"] = () => _prox.SET_PS_OFFSET_SELFTEST(RegisterTable.PS_CANC.Low.PS_OFFSET_EN.PS_OFFSET_EN);
+            _actions["PS_OFFSET_DIS"] = ()=> _prox.SET_PS_OFFSET_SELFTEST(RegisterTable.PS_CANC.Low.PS_OFFSET_EN.PS_OFFSET_DIS);
 
         }
 
@@ -47,16 +46,6 @@ namespace VCNL36829UM.Proximity.Cancellation
             base.SettingSelected(parameter);
         }
  
-        /// <summary>
-        /// Runs on each spinner change and writes the current value as it stands. No range check is
-        /// done at this point.
-        /// </summary>
-        [RelayCommand]
-        public void EnterCancellation()
-        {
-            Console.WriteLine($" Value: {IsCancellationValue}");
-            _prox.SET_PS_OFFSET(IsCancellationValue);
-        }
         
     }
 }

@@ -1,5 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
+using Bratalia.Demo.Core;
+using System.Windows.Threading;
+using System.Reactive;
+
+using VCNL36829UM.Proximity.Cancellation;
 
 namespace VCNL36829UM.Proximity.Emitter
 {
@@ -13,6 +18,10 @@ namespace VCNL36829UM.Proximity.Emitter
         /// </summary>
         private static int _instanceCount;
         private readonly int _instanceId;
+        /// <summary>
+        /// This control has no code of its own; its XAML bindings resolve against whatever
+        /// DataContext it is given.
+        /// </summary>
         public Emitter_View()
         {
             InitializeComponent();

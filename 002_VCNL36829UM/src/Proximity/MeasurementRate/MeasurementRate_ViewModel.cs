@@ -5,7 +5,6 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using Bratalia.Demo.Core.Messages;
 using Bratalia.Demo.Core.Products.Base;
-using Bratalia.Demo.UI.Extensions;
 using Bratalia.Demo.Core;
 using static VCNL36829UM.Proximity.ProxSensor;
 using System.Numerics;
