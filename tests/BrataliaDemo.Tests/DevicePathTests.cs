@@ -1,0 +1,145 @@
+using Bratalia.Demo.Core.Messages;
+using Bratalia.Demo.Core.Usb.FT260;
+using CommunityToolkit.Mvvm.Messaging;
+using VCNL36829UM;
+using VCNL36829UM.Proximity.Detector;
+using Xunit;
+using Reg = VCNL36829UM.RegisterTable.Command_Code;
+
+namespace BrataliaDemo.Tests;
+
+[Collection("Bridge")]
+public class DevicePathTests
+{
+    [Fact]
+    public async Task Bridge_detection_initialises_and_announces_the_connection_only_when_found()
+    {
+        Bench.ResetHandles();
+        var messenger = new WeakReferenceMessenger();
+        var sent = new List<bool>();
+        messenger.Register<List<bool>, DeviceConnectionChanged>(sent, (list, m) => list.Add(m.IsConnected));
+
+        Bench.BridgesPresent(0);
+        var absent = new FT260Manager(messenger: messenger);
+        Assert.True(await absent.StartAsync());
+        Assert.False(absent.IsInitialized);
+        Assert.Empty(sent);
+
+        Bench.BridgesPresent(1);
+        var present = new FT260Manager(messenger: messenger);
+        Assert.True(await present.StartAsync());
+        Assert.True(present.IsInitialized);
+        Assert.True(FT260Manager.IsFT260Detected);
+        Assert.True(present.ValidateInitialization());
+        Assert.Equal(new[] { true }, sent);
+    }
+
+    [Fact]
+    public async Task Detector_setting_changes_only_its_bits_and_is_stored()
+    {
+        var bench = await Bench.StartAsync();
+        bench.Write(0x60, Reg.PS_CONF3, 0x5F0F);
+        var detector = new Detector_ViewModel(bench.Prox);
+
+        detector.SettingSelectedCommand.Execute("PS_GAIN_x1");
+        await Bench.Until(() => bench.Read(0x60, Reg.PS_CONF3) == 0x6F0F);
+        detector.SettingSelectedCommand.Execute("PD2:OFF");
+        await Bench.Until(() => bench.Read(0x60, Reg.PS_CONF3) == 0x6D0F);
+
+        Assert.Equal(RegisterTable.PS_CONF3.High.PS_GAIN.PS_GAIN_x1, bench.Store.CurrentConfiguration["PS_GAIN"]);
+        Assert.Equal(RegisterTable.PS_CONF3.High.PD2_EN.PD2_EN_DIS, bench.Store.CurrentConfiguration["PD2_EN"]);
+    }
+
+    [Fact]
+    public async Task Initialization_writes_defaults_and_prefers_stored_values()
+    {
+        var bench = await Bench.StartAsync();
+        foreach (var register in new[] { Reg.PS_CONF1, Reg.PS_CONF2, Reg.PS_CONF3, Reg.PS_CONF4 })
+            bench.Write(0x60, register, 0);
+
+        await bench.Initialization.InitializeAsync();
+
+        Assert.Equal(0x4481, bench.Read(0x60, Reg.PS_CONF1));
+        Assert.Equal(0x0200, bench.Read(0x60, Reg.PS_CONF2));
+        Assert.Equal(0x470A, bench.Read(0x60, Reg.PS_CONF3));
+        Assert.Equal(0x0200, bench.Read(0x60, Reg.PS_CONF4));
+        Assert.Equal(0x00A0, bench.Read(0x60, Reg.PS_CONF5));
+        Assert.Equal(200, bench.Read(0x60, Reg.PS_THDL));
+        Assert.Equal(3000, bench.Read(0x60, Reg.PS_THDH));
+
+        bench.Store.UpdateConfiguration("PS_THDL", (ushort)500);
+        bench.Store.UpdateConfiguration("PS_IT", "PS_IT_8T");
+        await bench.Initialization.InitializeAsync();
+
+        Assert.Equal(500, bench.Read(0x60, Reg.PS_THDL));
+        Assert.Equal(0x0700, bench.Read(0x60, Reg.PS_CONF2));
+    }
+
+    [Fact]
+    public async Task Continuous_reading_follows_the_selected_sensor_and_stops()
+    {
+        var bench = await Bench.StartAsync();
+        bench.Write(0x60, Reg.PS_DATA, 1234);
+        bench.Write(0x51, Reg.PS_DATA, 4321);
+        var from60 = new List<ushort>();
+        var from51 = new List<ushort>();
+        bench.Control.Sensor0x60PsStream.Subscribe(from60.Add);
+        bench.Control.Sensor0x51PsStream.Subscribe(from51.Add);
+
+        await bench.Control.StartReadProximityAsync();
+        await Bench.Until(() => from60.Count > 0);
+        WeakReferenceMessenger.Default.Send(new SlaveAddressSelectChanged((false, true)));
+        await bench.Control.StopAsync();
+        await bench.Control.StartReadProximityAsync();
+        await Bench.Until(() => from51.Count > 0);
+        await bench.Control.StopAsync();
+        var count = from51.Count;
+        await Task.Delay(300);
+
+        WeakReferenceMessenger.Default.Send(new SlaveAddressSelectChanged((true, false)));
+        Assert.Equal(1234, from60[0]);
+        Assert.Equal(4321, from51[0]);
+        Assert.Equal(count, from51.Count);
+    }
+
+    [Fact]
+    public async Task Triggered_read_sets_PS_TRIG_and_publishes_the_value()
+    {
+        var bench = await Bench.StartAsync();
+        bench.Write(0x60, Reg.PS_CONF1, 0);
+        bench.Write(0x60, Reg.PS_DATA, 777);
+        var values = new List<ushort>();
+        bench.Control.Sensor0x60PsStream.Subscribe(values.Add);
+
+        await bench.Control.TriggerReadProximityAsync();
+
+        Assert.Equal(0x0020, bench.Read(0x60, Reg.PS_CONF1));
+        Assert.Equal(new ushort[] { 777 }, values);
+    }
+
+    [Fact]
+    public async Task Interrupt_flag_read_publishes_INT_FLAG()
+    {
+        var bench = await Bench.StartAsync();
+        bench.Write(0x60, Reg.INT_FLAG, 0x0A00);
+        var flags = new List<ushort>();
+        bench.Control.SensorInterruptStream.Subscribe(flags.Add);
+
+        bench.Control.ReadInterruptAsync();
+
+        Assert.Equal(new ushort[] { 0x0A00 }, flags);
+    }
+
+    [Fact]
+    public async Task FT260InitializationService_initialises_and_validates()
+    {
+        Bench.BridgesPresent(1);
+        Bench.ResetHandles();
+        var service = new FT260InitializationService();
+
+        Assert.False(service.ValidateInitialization());
+        Assert.True(await service.InitializeAsync());
+        Assert.True(service.ValidateInitialization());
+        Assert.True(FT260InitializationService.IsFT260Detected);
+    }
+}
