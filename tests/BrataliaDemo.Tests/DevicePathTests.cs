@@ -3,6 +3,7 @@ using Bratalia.Demo.Core.Usb.FT260;
 using CommunityToolkit.Mvvm.Messaging;
 using VCNL36829UM;
 using VCNL36829UM.Proximity.Detector;
+using VCNL36829UM.Proximity.Emitter;
 using Xunit;
 using Reg = VCNL36829UM.RegisterTable.Command_Code;
 
@@ -48,6 +49,19 @@ public class DevicePathTests
 
         Assert.Equal(RegisterTable.PS_CONF3.High.PS_GAIN.PS_GAIN_x1, bench.Store.CurrentConfiguration["PS_GAIN"]);
         Assert.Equal(RegisterTable.PS_CONF3.High.PD2_EN.PD2_EN_DIS, bench.Store.CurrentConfiguration["PD2_EN"]);
+    }
+
+    [Fact]
+    public async Task Emitter_integration_time_options_reach_PS_IT_one_step_each()
+    {
+        var bench = await Bench.StartAsync();
+        bench.Write(0x60, Reg.PS_CONF2, 0xF0FF);
+        var emitter = new Emitter_ViewModel(bench.Prox);
+
+        emitter.SelectedPSIT = "300us";
+        await Bench.Until(() => bench.Read(0x60, Reg.PS_CONF2) == 0xFCFF);
+        emitter.SelectedPSIT = "325us";
+        await Bench.Until(() => bench.Read(0x60, Reg.PS_CONF2) == 0xFDFF);
     }
 
     [Fact]

@@ -80,7 +80,7 @@ namespace VCNL36829UM.Proximity.Emitter
             _actions["PS_CURRENT_18mA"] = ()=> _prox.SET_PS_CURRENT(RegisterTable.PS_CONF3.Low.PS_CURRENT.PS_CURRENT_18mA);
 
             // The integration-time keys are the display strings, so a ComboBox selection maps
-            // straight to a register code.
+            // straight to a register code: one PS_IT step of 25us per option, 12.5us being 1T.
             _actions["12.5us"]  = ()=> _prox.SET_PS_IT(RegisterTable.PS_CONF2.High.PS_IT.PS_IT_1T);
             _actions["25us"]    = ()=> _prox.SET_PS_IT(RegisterTable.PS_CONF2.High.PS_IT.PS_IT_2T);
             _actions["50us"]    = ()=> _prox.SET_PS_IT(RegisterTable.PS_CONF2.High.PS_IT.PS_IT_3T);
@@ -93,7 +93,8 @@ namespace VCNL36829UM.Proximity.Emitter
             _actions["225us"]   = ()=> _prox.SET_PS_IT(RegisterTable.PS_CONF2.High.PS_IT.PS_IT_10T);
             _actions["250us"]   = ()=> _prox.SET_PS_IT(RegisterTable.PS_CONF2.High.PS_IT.PS_IT_11T);
             _actions["275us"]   = ()=> _prox.SET_PS_IT(RegisterTable.PS_CONF2.High.PS_IT.PS_IT_12T);
-            _actions["300us"]   = ()=> _prox.SET_PS_IT(RegisterTable.PS_CONF2.High.PS_IT.PS_IT_14T);
+            _actions["300us"]   = ()=> _prox.SET_PS_IT(RegisterTable.PS_CONF2.High.PS_IT.PS_IT_13T);
+            _actions["325us"]   = ()=> _prox.SET_PS_IT(RegisterTable.PS_CONF2.High.PS_IT.PS_IT_14T);
             _actions["350us"]   = ()=> _prox.SET_PS_IT(RegisterTable.PS_CONF2.High.PS_IT.PS_IT_15T);
             _actions["375us"]   = ()=> _prox.SET_PS_IT(RegisterTable.PS_CONF2.High.PS_IT.PS_IT_16T);
         }

@@ -8,6 +8,7 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using Bratalia.Demo.Core.Messages;
 using Bratalia.Demo.Core.Services;
+using Bratalia.Demo.Core.Usb.FT260;
 using Bratalia.Demo.UI.Charting;
 
 namespace VCNL36829UM.Shell.DashBoard;
@@ -77,6 +78,9 @@ public partial class DashBoard_ViewModel : ObservableRecipient,
        
         // Activating the recipient registers the three Receive handlers with the messenger.
         IsActive = true;
+        // Detection may have finished before this view model existed, and its message was then
+        // missed, so the current bridge state is read once here, as DemoWindow_ViewModel does.
+        _isBridgeConnection = FT260Manager.IsFT260Detected;
     }
 
     public void Receive(SlaveAddressSelectChanged message)
