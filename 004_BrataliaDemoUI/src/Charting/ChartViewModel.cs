@@ -46,6 +46,37 @@ namespace Bratalia.Demo.UI.Charting
         private readonly Dictionary<string, bool> _deviceSelections;
         private readonly object _chartLock = new object();
 
+        public ChartViewModel(IChartConfiguration chartConfiguration, IDataExportService dataExportService)
+        {
+            _chartConfiguration = chartConfiguration ?? throw new ArgumentNullException(nameof(chartConfiguration));
+            _dataExportService = dataExportService ?? throw new ArgumentNullException(nameof(dataExportService));
+            _deviceSelections = new Dictionary<string, bool>();
+            _chartConfigurations = new Dictionary<string, ChartConfiguration>();
+
+            // One chart per address; 0x60 starts selected and 0x51 not, as SlaveAddress_ViewModel
+            // starts.
+            foreach (var address in _chartConfiguration.SlaveAddress)
+            {
+                _deviceSelections[address] = address == "0x60";
+                InitializeChart(address, _chartConfiguration.SeriesColors[address], _chartConfiguration.SeriesName);
+            }
+
+            // The navigator: the thumb marks the window the main chart shows, over hidden axes.
+            Thumbs = new[] { new RectangularSection { Fill = new SolidColorPaint(new SKColor(255, 205, 210, 100)) } };
+            InvisibleX = new[] { new Axis { IsVisible = false } };
+            InvisibleY = new[] { new Axis { IsVisible = false } };
+            // Both charts share the margin, so the thumb lines up with the main chart's X axis.
+            Margin = new Margin(50, Margin.Auto, 50, Margin.Auto);
+
+            // The main chart's X axis is the first chart's, the one ClearAllChartData resets.
+            ScrollableAxes = XAxes;
+
+            _dataStreamSubscription = _chartConfiguration.GetDataStream().Subscribe(OnDataReceived);
+
+            // Activating the recipient registers SlaveAddressSelectChanged and ThresholdChangedMessage.
+            IsActive = true;
+        }
+
         public ISeries[] CurrentSeries
         {
             get
