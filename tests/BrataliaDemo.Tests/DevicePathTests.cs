@@ -2,6 +2,7 @@ using Bratalia.Demo.Core.Messages;
 using Bratalia.Demo.Core.Usb.FT260;
 using CommunityToolkit.Mvvm.Messaging;
 using VCNL36829UM;
+using VCNL36829UM.ChartProvider;
 using VCNL36829UM.Proximity.Detector;
 using VCNL36829UM.Proximity.Emitter;
 using Xunit;
@@ -83,10 +84,25 @@ public class DevicePathTests
 
         bench.Store.UpdateConfiguration("PS_THDL", (ushort)500);
         bench.Store.UpdateConfiguration("PS_IT", "PS_IT_8T");
+        bench.Store.UpdateConfiguration("PS_THDH", "not a number");
         await bench.Initialization.InitializeAsync();
 
         Assert.Equal(500, bench.Read(0x60, Reg.PS_THDL));
+        Assert.Equal(3000, bench.Read(0x60, Reg.PS_THDH));
         Assert.Equal(0x0700, bench.Read(0x60, Reg.PS_CONF2));
+    }
+
+    [Fact]
+    public async Task Cancellation_value_and_PS_offset_share_PS_CANC_and_are_stored()
+    {
+        var bench = await Bench.StartAsync();
+
+        bench.Prox.SET_PS_CANC(0x0123);
+        bench.Prox.SET_PS_OFFSET_SELFTEST(RegisterTable.PS_CANC.Low.PS_OFFSET_EN.PS_OFFSET_EN);
+
+        Assert.Equal(0x01A3, bench.Read(0x60, Reg.PS_CANC));
+        Assert.Equal((ushort)0x0123, bench.Store.CurrentConfiguration["PS_CANC"]);
+        Assert.Equal(RegisterTable.PS_CANC.Low.PS_OFFSET_EN.PS_OFFSET_EN, bench.Store.CurrentConfiguration["PS_OFFSET_EN"]);
     }
 
     [Fact]
@@ -95,10 +111,14 @@ public class DevicePathTests
         var bench = await Bench.StartAsync();
         bench.Write(0x60, Reg.PS_DATA, 1234);
         bench.Write(0x51, Reg.PS_DATA, 4321);
+        bench.Write(0x60, Reg.PS_CONF1, 0);
         var from60 = new List<ushort>();
         var from51 = new List<ushort>();
+        var charted = new List<(string, string, ushort)>();
         bench.Control.Sensor0x60PsStream.Subscribe(from60.Add);
         bench.Control.Sensor0x51PsStream.Subscribe(from51.Add);
+        new VCNL36829UMChartConfiguration(bench.Control).GetDataStream().Subscribe(v => charted.Add(v));
+        WeakReferenceMessenger.Default.Send(new ProxModeSelectChanged((false, false, true)));
 
         await bench.Control.StartReadProximityAsync();
         await Bench.Until(() => from60.Count > 0);
@@ -111,9 +131,13 @@ public class DevicePathTests
         await Task.Delay(300);
 
         WeakReferenceMessenger.Default.Send(new SlaveAddressSelectChanged((true, false)));
+        WeakReferenceMessenger.Default.Send(new ProxModeSelectChanged((true, false, false)));
         Assert.Equal(1234, from60[0]);
         Assert.Equal(4321, from51[0]);
         Assert.Equal(count, from51.Count);
+        Assert.Equal(0x20, bench.Read(0x60, Reg.PS_CONF1) & 0x20);
+        Assert.Contains(("VCNL36829UM", "0x60", (ushort)1234), charted);
+        Assert.Contains(("VCNL36829UM", "0x51", (ushort)4321), charted);
     }
 
     [Fact]
