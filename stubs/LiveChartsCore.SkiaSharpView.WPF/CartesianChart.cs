@@ -114,8 +114,8 @@ public class CartesianChart : FrameworkElement
     private void RaisePointer(ICommand command, MouseEventArgs e)
     {
         var position = e.GetPosition(this);
+        // What the command moves is drawn on the next tick of the timer.
         Execute(command, new PointerCommandArgs(_chart, new LvcPointD(position.X, position.Y), e));
-        Redraw();
     }
 
     private static void Execute(ICommand command, object args)
