@@ -4,7 +4,6 @@
 // property changes and on a short timer while the control is shown. Pointer commands carry
 // that SKCartesianChart and the pointer's position, so the view model's axis code runs on a real
 // chart.
-using System.IO;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -77,14 +76,12 @@ public class CartesianChart : FrameworkElement
 
         Execute(UpdateStartedCommand, new ChartCommandArgs(_chart));
 
-        using var png = new MemoryStream();
-        _chart.SaveImage(png, SKEncodedImageFormat.Png, 100);
-        png.Position = 0;
-        var bitmap = new BitmapImage();
-        bitmap.BeginInit();
-        bitmap.CacheOption = BitmapCacheOption.OnLoad;
-        bitmap.StreamSource = png;
-        bitmap.EndInit();
+        // The chart's pixels go to WPF as they are, in WPF's premultiplied BGRA.
+        using var image = _chart.GetImage();
+        using var pixels = new SKBitmap(new SKImageInfo(image.Width, image.Height, SKColorType.Bgra8888, SKAlphaType.Premul));
+        image.ReadPixels(pixels.PeekPixels());
+        var bitmap = BitmapSource.Create(pixels.Width, pixels.Height, 96, 96, PixelFormats.Pbgra32, null,
+            pixels.GetPixels(), pixels.ByteCount, pixels.RowBytes);
         bitmap.Freeze();
         _image = bitmap;
         InvalidateVisual();
