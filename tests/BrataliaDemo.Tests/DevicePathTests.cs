@@ -1,8 +1,12 @@
 using Bratalia.Demo.Core.Messages;
+using Bratalia.Demo.Core.Products.Base;
+using Bratalia.Demo.Core.Services.Configuration;
+using Bratalia.Demo.Core.Usb.Abstractions;
 using Bratalia.Demo.Core.Usb.FT260;
 using CommunityToolkit.Mvvm.Messaging;
 using VCNL36829UM;
 using VCNL36829UM.ChartProvider;
+using VCNL36829UM.Proximity;
 using VCNL36829UM.Proximity.Detector;
 using VCNL36829UM.Proximity.Emitter;
 using Xunit;
@@ -50,6 +54,20 @@ public class DevicePathTests
 
         Assert.Equal(RegisterTable.PS_CONF3.High.PS_GAIN.PS_GAIN_x1, bench.Store.CurrentConfiguration["PS_GAIN"]);
         Assert.Equal(RegisterTable.PS_CONF3.High.PD2_EN.PD2_EN_DIS, bench.Store.CurrentConfiguration["PD2_EN"]);
+    }
+
+    [Fact]
+    public async Task Register_writes_of_two_sensor_types_never_overlap_on_the_bus()
+    {
+        var bus = new OverlapCheckingBus();
+        var prox = new ProxSensor(bus, new GenericConfigurationService<RegisterTable>(), 0x60);
+        var other = new OtherSensor(bus);
+
+        await Task.WhenAll(
+            Task.Run(() => { for (var i = 0; i < 50; i++) prox.SET_PS_THDL(200); }),
+            Task.Run(() => { for (var i = 0; i < 50; i++) other.Write(); }));
+
+        Assert.False(bus.Overlapped);
     }
 
     [Fact]
@@ -179,5 +197,37 @@ public class DevicePathTests
         Assert.True(await service.InitializeAsync());
         Assert.True(service.ValidateInitialization());
         Assert.True(FT260InitializationService.IsFT260Detected);
+    }
+
+    /// <summary>A bus that notes when a transaction starts before the one before it has ended.</summary>
+    private sealed class OverlapCheckingBus : IUsbLibrary
+    {
+        private int _inside;
+        public bool Overlapped;
+
+        public byte[] ReadI2C_Bus(byte deviceAddress, byte register, int numBytesToRead)
+        {
+            Transaction();
+            return new byte[numBytesToRead];
+        }
+
+        public int WriteI2C_Bus(byte deviceAddress, byte register, byte[] writeData)
+        {
+            Transaction();
+            return 0;
+        }
+
+        private void Transaction()
+        {
+            if (Interlocked.Increment(ref _inside) > 1) Overlapped = true;
+            Thread.Sleep(1);
+            Interlocked.Decrement(ref _inside);
+        }
+    }
+
+    /// <summary>A second sensor type on the same bus.</summary>
+    private sealed class OtherSensor(IUsbLibrary bus) : SensorBase<OtherSensor>(bus, null)
+    {
+        public void Write() => WriteRegister16(0x01, 0x02, 0x03);
     }
 }

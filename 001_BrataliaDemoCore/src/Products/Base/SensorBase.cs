@@ -9,6 +9,12 @@ using Bratalia.Demo.Core.Usb.ESP32;
 
 namespace Bratalia.Demo.Core.Products.Base
 {
+    // A static field of the generic class would give each TSensor its own lock.
+    internal static class SensorBusLock
+    {
+        internal static readonly object Instance = new object();
+    }
+
     /// <summary>
     /// Base for sensor drivers whose register layout is described by nested types of TSensor; every
     /// write is mirrored into the configuration store.
@@ -16,10 +22,10 @@ namespace Bratalia.Demo.Core.Products.Base
     public abstract class SensorBase<TSensor> where TSensor : class
     {
         /// <summary>
-        /// Static, so one lock serialises I2C traffic across all sensor instances and all TSensor
-        /// types sharing the bridge.
+        /// Taken from a non-generic holder, so one lock serialises I2C traffic across all sensor
+        /// instances and all TSensor types sharing the bridge.
         /// </summary>
-        private static readonly object _i2cLock = new object();
+        private static readonly object _i2cLock = SensorBusLock.Instance;
 
         // Register address and location mapping (for convert code to register and json key value setting)
         private record FieldInfo(byte RegisterAddress, Type EnumType, RegisterByte ByteLocation);
