@@ -78,5 +78,15 @@ public class ConfigurationTests
         update.RegisterValueTransformer("PSWaitTime", v => (byte)v * 2);
         update.CreateMethodWrapper<byte>(_ => { }, "SET_PS_WAIT")(5);
         Assert.Equal(10, store.CurrentConfiguration["PSWaitTime"]);
+
+        var byteStore = new GenericConfigurationService<ByteEnumSensor>();
+        new ConfigurationUpdateDelegate<ByteEnumSensor>(byteStore).UpdateConfiguration("Level", (byte)2);
+        Assert.Equal(ByteEnumSensor.Level.High, byteStore.CurrentConfiguration["Level"]);
+    }
+
+    /// <summary>A sensor whose register enum has byte as its underlying type.</summary>
+    public class ByteEnumSensor
+    {
+        public enum Level : byte { Low = 1, High = 2 }
     }
 }

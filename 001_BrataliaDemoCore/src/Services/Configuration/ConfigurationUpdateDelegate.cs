@@ -172,7 +172,7 @@ namespace Bratalia.Demo.Core.Services.Configuration
                 if (type.Name == propertyName)
                 {
                     // 检查枚举中是否存在该值
-                    if (Enum.IsDefined(type, (int)value))
+                    if (Enum.IsDefined(type, Enum.ToObject(type, value)))
                     {
                         return Enum.ToObject(type, value);
                     }
