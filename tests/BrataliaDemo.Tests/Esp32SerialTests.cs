@@ -33,11 +33,35 @@ public class Esp32SerialTests : IDisposable
     }
 
     [Fact]
-    public async Task Write_sends_the_write_command_with_its_data_bytes()
+    public async Task Concurrent_reads_each_get_the_reply_to_their_own_command()
     {
-        Assert.Equal(1, _protocol.WriteI2C_Bus(0x51, 0x03, [0x0A, 0xB0]));
+        var first = Task.Run(() => _protocol.ReadI2C_Bus(0x60, 0xF8, 2));
+        var second = Task.Run(() => _protocol.ReadI2C_Bus(0x60, 0xF9, 2));
 
+        for (var i = 0; i < 2; i++)
+        {
+            var register = (await _board.ReadLineAsync())[^2..];
+            await Task.Delay(100);
+            _board.WriteLine($"<x,60,{register},{register}{register}>");
+        }
+
+        Assert.Equal(new byte[] { 0xF8, 0xF8 }, await first);
+        Assert.Equal(new byte[] { 0xF9, 0xF9 }, await second);
+    }
+
+    [Fact]
+    public async Task Write_sends_the_write_command_with_its_data_bytes_and_takes_its_reply()
+    {
+        var write = Task.Run(() => _protocol.WriteI2C_Bus(0x51, 0x03, [0x0A, 0xB0]));
         Assert.Equal("W\t2\t0x51\t03\t0A\tB0", await _board.ReadLineAsync());
+        var read = Task.Run(() => _protocol.ReadI2C_Bus(0x51, 0xF8, 2));
+        await Task.Delay(100);
+        _board.WriteLine("<x,51,03>");
+
+        Assert.Equal(1, await write);
+        Assert.Equal("R\t2\t51\tF8", await _board.ReadLineAsync());
+        _board.WriteLine("<x,51,F8,1234>");
+        Assert.Equal(new byte[] { 0x34, 0x12 }, await read);
     }
 
     [Fact]

@@ -8,13 +8,17 @@ namespace Bratalia.Demo.Core.Usb.ESP32
     {
         public SerialPort _ESP32;
         /// <summary>
-        /// At most one read and one write are pending; the next line received completes whichever
+        /// One command at a time waits for its reply; the next line received completes whichever
         /// is set.
         /// </summary>
         private TaskCompletionSource<byte[]> _pendingRead;
         private TaskCompletionSource<int> _pendingWrite;
         private const int TimeoutMs = 3000;
         private readonly object _commandLock = new();
+        /// <summary>
+        /// Held from a command until its reply, so a second caller's command waits its turn.
+        /// </summary>
+        private readonly object _transactionLock = new();
 
         public ESP32_Protocol()
         {
@@ -33,40 +37,43 @@ namespace Bratalia.Demo.Core.Usb.ESP32
         /// </summary>
         public byte[] ReadI2C_Bus(byte deviceAddress, byte register, int numBytesToRead)
         {
-            lock (_commandLock)
-            {
-                _pendingRead = new TaskCompletionSource<byte[]>();
-                string commandRead = $"R\t{numBytesToRead}\t{deviceAddress:X2}\t{register:X2}\n";
-                SendLine(commandRead);
-            }
-
-            try
-            {
-                // The wait happens outside the lock so DataReceived can take the lock to complete
-                // it.
-                if (_pendingRead.Task.Wait(TimeSpan.FromMilliseconds(TimeoutMs)))
-                {
-                    return _pendingRead.Task.Result;
-                }
-                throw new TimeoutException($"ESP32 read timeout after {TimeoutMs}ms (Device: 0x{deviceAddress:X2}, Reg: 0x{register:X2})");
-            }
-            catch(AggregateException ex)
-            {
-                // Rethrows the parser or port error set by DataReceived instead of the wrapper
-                // exception.
-                throw ex.InnerException ?? ex;
-            }
-            finally
+            lock (_transactionLock)
             {
                 lock (_commandLock)
                 {
-                    _pendingRead = null;
+                    _pendingRead = new TaskCompletionSource<byte[]>();
+                    string commandRead = $"R\t{numBytesToRead}\t{deviceAddress:X2}\t{register:X2}\n";
+                    SendLine(commandRead);
+                }
+
+                try
+                {
+                    // The wait happens outside the command lock so DataReceived can take that lock
+                    // to complete it.
+                    if (_pendingRead.Task.Wait(TimeSpan.FromMilliseconds(TimeoutMs)))
+                    {
+                        return _pendingRead.Task.Result;
+                    }
+                    throw new TimeoutException($"ESP32 read timeout after {TimeoutMs}ms (Device: 0x{deviceAddress:X2}, Reg: 0x{register:X2})");
+                }
+                catch(AggregateException ex)
+                {
+                    // Rethrows the parser or port error set by DataReceived instead of the wrapper
+                    // exception.
+                    throw ex.InnerException ?? ex;
+                }
+                finally
+                {
+                    lock (_commandLock)
+                    {
+                        _pendingRead = null;
+                    }
                 }
             }
         }
 
         /// <summary>
-        /// Returns 1 as soon as the command is sent; the reply is never awaited here.
+        /// Returns 1 once the device's reply line has arrived, waiting up to 3000 ms as a read does.
         /// </summary>
         public int WriteI2C_Bus(byte deviceAddress, byte register, byte[] writeData)
         {
@@ -75,22 +82,28 @@ namespace Bratalia.Demo.Core.Usb.ESP32
                 throw new ArgumentException("Write data cannot be null or empty", nameof(writeData));
             }
 
-            lock (_commandLock)
+            lock (_transactionLock)
             {
-                _pendingWrite = new TaskCompletionSource<int>();
-
-                var commandWrite = new StringBuilder();
-
-                // The address carries a 0x prefix here, unlike the read command.
-                commandWrite.Append($"W\t{writeData.Length}\t0x{deviceAddress:X2}\t{register:X2}");
-                for (int i = 0; i < writeData.Length; i++)
+                lock (_commandLock)
                 {
-                    commandWrite.Append($"\t{writeData[i]:X2}");
-                }
-                commandWrite.Append("\n");
-                var command = commandWrite.ToString();
-                SendLine(command);
+                    _pendingWrite = new TaskCompletionSource<int>();
 
+                    var commandWrite = new StringBuilder();
+
+                    // The address carries a 0x prefix here, unlike the read command.
+                    commandWrite.Append($"W\t{writeData.Length}\t0x{deviceAddress:X2}\t{register:X2}");
+                    for (int i = 0; i < writeData.Length; i++)
+                    {
+                        commandWrite.Append($"\t{writeData[i]:X2}");
+                    }
+                    commandWrite.Append("\n");
+                    var command = commandWrite.ToString();
+                    SendLine(command);
+                }
+
+                // Waited for outside the command lock, so DataReceived can take it; the reply is not
+                // left to complete the next read.
+                _pendingWrite.Task.WaitAsync(TimeSpan.FromMilliseconds(TimeoutMs)).GetAwaiter().GetResult();
                 return 1;
             }
         }
