@@ -1,5 +1,7 @@
 using Bratalia.Demo.Core.Messages;
+using Bratalia.Demo.Core.Products.Abstractions;
 using Bratalia.Demo.Core.Products.Base;
+using Bratalia.Demo.Core.Services;
 using Bratalia.Demo.Core.Services.Configuration;
 using Bratalia.Demo.Core.Usb.Abstractions;
 using Bratalia.Demo.Core.Usb.FT260;
@@ -159,6 +161,26 @@ public class DevicePathTests
     }
 
     [Fact]
+    public async Task Reading_goes_on_after_a_failed_read_and_quick_interval_changes_then_stops()
+    {
+        var control = new SensorControlService(new FlakyDevice());
+        var values = new List<ushort>();
+        control.Sensor0x60PsStream.Subscribe(values.Add);
+
+        await control.StartReadProximityAsync();
+        await Bench.Until(() => values.Count > 0);
+        for (var i = 0; i < 10; i++)
+            WeakReferenceMessenger.Default.Send(new ReadingIntervalChanged(20));
+        var afterChanges = values.Count;
+        await Bench.Until(() => values.Count > afterChanges + 5);
+        await control.StopAsync();
+        var count = values.Count;
+        await Task.Delay(300);
+
+        Assert.Equal(count, values.Count);
+    }
+
+    [Fact]
     public async Task Triggered_read_sets_PS_TRIG_and_publishes_the_value()
     {
         var bench = await Bench.StartAsync();
@@ -223,6 +245,22 @@ public class DevicePathTests
             Thread.Sleep(1);
             Interlocked.Decrement(ref _inside);
         }
+    }
+
+    /// <summary>A device whose first proximity read fails, as a read on a busy bus may.</summary>
+    private sealed class FlakyDevice : ISensorDevice
+    {
+        private int _reads;
+        public string DeviceName => "Flaky";
+        public Task InitializeAsync() => Task.CompletedTask;
+        public void SwitchSlaveAddress(byte slaveAddress) { }
+        public void ProximityTrigger() { }
+        public ushort ReadProximityData() => ++_reads == 1 ? throw new IOException("bus busy") : (ushort)_reads;
+        public ushort ReadAmbientData() => 0;
+        public ushort ReadTemperatureData() => 0;
+        public ushort ReadRGBData() => 0;
+        public ushort ReadInterruptFlag() => 0;
+        public void Dispose() { }
     }
 
     /// <summary>A second sensor type on the same bus.</summary>

@@ -26,6 +26,10 @@ namespace Bratalia.Demo.Core.Services
         private PeriodicTimer? _timer;
         private CancellationTokenSource? _cancellationTokenSource;
         private Task? _backgroundTask;
+        /// <summary>
+        /// Lets one restart at a time replace the loop, so quick interval changes leave one loop.
+        /// </summary>
+        private readonly SemaphoreSlim _restartLock = new(1, 1);
 
         // 使用可观察对象通知数据
         public IObservable<ushort> Sensor0x60PsStream => _sensor0x60PsSubject.AsObservable();
@@ -189,10 +193,9 @@ namespace Bratalia.Demo.Core.Services
                     }
                     catch (Exception ex)
                     {
+                        // Only logged: a failed read skips this tick, and the streams go on with
+                        // the next one.
                         _logger.LogError(ex, "Failed to read sensor data in timer loop.");
-                        // Errors every subject, and a Subject that has received OnError ignores
-                        // later OnNext calls, so one failed read ends every stream for good.
-                        OnError(ex);
                     }
                 }
             }
@@ -317,6 +320,7 @@ namespace Bratalia.Demo.Core.Services
         /// </summary>
         private async Task RestartTimerWithNewIntervalAsync()
         {
+            await _restartLock.WaitAsync();
             try
             {
                 _logger.LogInformation($"Restarting timer with new interval: {_readingIntervalMs}ms");
@@ -367,6 +371,10 @@ namespace Bratalia.Demo.Core.Services
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Failed to restart timer with new interval.");
+            }
+            finally
+            {
+                _restartLock.Release();
             }
         }
 
