@@ -31,7 +31,7 @@ public class DevicePathTests
         var absent = new FT260Manager(messenger: messenger);
         Assert.True(await absent.StartAsync());
         Assert.False(absent.IsInitialized);
-        Assert.Empty(sent);
+        Assert.Equal(new[] { false }, sent);
 
         Bench.BridgesPresent(1);
         var present = new FT260Manager(messenger: messenger);
@@ -39,7 +39,7 @@ public class DevicePathTests
         Assert.True(present.IsInitialized);
         Assert.True(FT260Manager.IsFT260Detected);
         Assert.True(present.ValidateInitialization());
-        Assert.Equal(new[] { true }, sent);
+        Assert.Equal(new[] { false, true }, sent);
     }
 
     [Fact]

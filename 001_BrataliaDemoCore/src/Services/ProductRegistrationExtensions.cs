@@ -9,8 +9,8 @@ namespace Bratalia.Demo.Core.Services
             where T : class, IProductRegistration
         {
             // Resolves T from a provider built off the collection as it stands, so T must already
-            // be registered before this call.
-            var provider = services.BuildServiceProvider();
+            // be registered before this call; that provider is disposed on return.
+            using var provider = services.BuildServiceProvider();
             var registration = provider.GetRequiredService<T>();
             registration.RegisterProductServices(services);
             return services;

@@ -33,7 +33,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
         private const string VendorId = "VID_0403";
         private const string ProductId = "PID_6030";
 
-        private bool LastConnectionStatus;
+        // Null until the first update, so the first state, connected or not, is always sent.
+        private bool? LastConnectionStatus;
 
         private readonly SemaphoreSlim _initializationSemaphore = new SemaphoreSlim(1, 1);
         #endregion
@@ -95,9 +96,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
                 // Initialize hardware
                 bool hardwareInitialized = await InitializeHardwareAsync(isInitialDetection: true);
 
-                // When start-up finds no adapter, the UI is told so. Since LastConnectionStatus
-                // starts false, this call is dropped by the unchanged-state check in
-                // UpdateDeviceState.
+                // When start-up finds no adapter, the UI is told so.
                 if (!hardwareInitialized)
                 {
                     _logger.LogInformation("Initial FT260 detection failed, notifying UI of disconnected state");
@@ -530,7 +529,10 @@ namespace Bratalia.Demo.Core.Usb.FT260
             // Cleanup always runs first so that InitializeHardwareAsync does not return early on
             // the already-initialized check.
             await CleanupHardwareAsync();
-            return await InitializeHardwareAsync();
+            // A failed reinitialisation is sent as a disconnect, as a reconnection's would be.
+            bool reinitialized = await InitializeHardwareAsync();
+            UpdateDeviceState(isConnected: reinitialized, isConnecting: false);
+            return reinitialized;
         }
 
         #endregion

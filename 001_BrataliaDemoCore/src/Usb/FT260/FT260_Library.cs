@@ -106,9 +106,13 @@ namespace Bratalia.Demo.Core.Usb.FT260
 			}
 
 			DLL_Loaded = true; //Application is ready to go !!
-			// Status is overwritten by each step, so a failed open is hidden once I2C init
-			// returns.
 			Status = FT260_OpenByVidPid(0x0403, 0x6030, 0, ref FT260Handle);
+			// A failed open stops here, so its status is the one the caller sees.
+			if (Status != FT260_STATUS.FT260_OK)
+			{
+				DLL_Loaded = false;
+				return FT260Handle;
+			}
 			Status = FT260_I2CMaster_Init(FT260Handle, 100);
 			Status = FT260_I2CMaster_GetStatus(FT260Handle, ref i2cStatus);
 			// Pin A must be switched to GPIO after the I2C init, otherwise the direction and write
