@@ -13,15 +13,14 @@ namespace VCNL36829UM.Proximity.Cancellation
         private double _cancellationValue = 0;
 
         [RelayCommand]
-        private void EnterCancellation()
+        private async Task EnterCancellation()
         {
             try
             {
-                // The double is cast to ushort before the background task starts, so a conversion
-                // failure surfaces here on the UI thread; errors inside SET_PS_CANC are not caught
-                // by this block.
+                // The double is cast to ushort before the background task starts; the task is
+                // awaited, so errors inside SET_PS_CANC are caught by this block too.
                 var cancelValue = (ushort)CancellationValue;
-                Task.Run(() => _prox.SET_PS_CANC(cancelValue));
+                await Task.Run(() => _prox.SET_PS_CANC(cancelValue));
             }
             catch (Exception ex)
             {

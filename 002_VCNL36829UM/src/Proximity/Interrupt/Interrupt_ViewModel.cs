@@ -261,7 +261,7 @@ namespace VCNL36829UM.Proximity.Interrupt
         }
 
         [RelayCommand]
-        private void EnterTHDLCancellation()
+        private async Task EnterTHDLCancellation()
         {
             try
             {
@@ -269,10 +269,9 @@ namespace VCNL36829UM.Proximity.Interrupt
                 // of the ushort range do not throw here.
                 ushort thdlVal = (ushort)THDLCancellationValue;
                 ushort thdhVal = (ushort)THDHCancellationValue;
-                // The write runs in the background while the message is sent straight away, so
-                // listeners may see the new thresholds before the sensor has them, and a failed
-                // write never reaches this catch.
-                Task.Run(() => _prox.SET_PS_THDL(thdlVal));
+                // The write runs in the background and is awaited, so the message follows a
+                // finished write and a failed write reaches this catch instead.
+                await Task.Run(() => _prox.SET_PS_THDL(thdlVal));
                 // Both thresholds are broadcast even though only THDL is written, so receivers
                 // always get a full low/high pair.
                 _messenger.Send(new ThresholdChangedMessage(thdlVal, thdhVal));
@@ -284,7 +283,7 @@ namespace VCNL36829UM.Proximity.Interrupt
         }
 
         [RelayCommand]
-        private void EnterTHDHCancellation()
+        private async Task EnterTHDHCancellation()
         {
             try
             {
@@ -292,7 +291,7 @@ namespace VCNL36829UM.Proximity.Interrupt
                 ushort thdhVal = (ushort)THDHCancellationValue;
                 // Only THDH is written here, but the current THDL value is sent along with it so
                 // views stay consistent.
-                Task.Run(() => _prox.SET_PS_THDH(thdhVal));
+                await Task.Run(() => _prox.SET_PS_THDH(thdhVal));
                 _messenger.Send(new ThresholdChangedMessage(thdlVal, thdhVal));
             }
             catch (Exception ex)

@@ -34,10 +34,9 @@ namespace VCNL36829UM.Proximity.MeasurementRate
         }
 
         [RelayCommand]
-        private void SetPSWait()
+        private async Task SetPSWait()
         {
-            // Only work done on this thread is covered; a failure inside the Task.Run body is not
-            // caught here and shows no message box.
+            // The write is awaited, so a failure inside the Task.Run body also shows a message box.
             try
             {
                 // Ensure PS-WAIT is within 0-254 and update UI if clamped
@@ -56,7 +55,7 @@ namespace VCNL36829UM.Proximity.MeasurementRate
                 CalculatedValue = $" = {calculated:F1} ms";
 
                 // Set PS-WAIT WITHOUT blocking the UI
-                Task.Run(() =>
+                await Task.Run(() =>
                 {
                     // The cast cannot overflow because the value was clamped to 0–254 above.
                     _prox.SET_PS_WAIT((byte)clampedValue);

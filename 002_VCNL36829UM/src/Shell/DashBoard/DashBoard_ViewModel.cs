@@ -168,6 +168,8 @@ public partial class DashBoard_ViewModel : ObservableRecipient,
         }
         catch (Exception ex)
         {
+            // A failed start has already stopped the service, so the settings are unlocked again.
+            IsReadingData = false;
             System.Windows.MessageBox.Show($"Error: {ex.Message}", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
         }
     }
