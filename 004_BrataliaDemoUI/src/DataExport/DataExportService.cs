@@ -25,10 +25,10 @@ public class DataExportService : IDataExportService
     /// </summary>
     private bool _isAutoLoggingEnabled = false;
     /// <summary>
-    /// Serialises appends from overlapping AppendDataAsync calls on this instance so their lines do
-    /// not interleave.
+    /// Serialises overlapping AppendDataAsync calls on this instance, header check included, so
+    /// their lines do not interleave and the header is written once.
     /// </summary>
-    private readonly object _fileLock = new object();
+    private readonly SemaphoreSlim _fileLock = new SemaphoreSlim(1, 1);
 
     public DataExportService(ISensorDevice sensorDevice)
     {
@@ -120,27 +120,32 @@ public class DataExportService : IDataExportService
 
             var filePath = GetTodaysCsvFilePath();
             
-            // Ensure header exists
-            await EnsureCsvHeaderAsync(filePath);
-
-            // Format timestamp with leading apostrophe to force Excel/spreadsheet text mode
-            var fullTimestamp = timestamp.ToString("yyyy-MM-dd HH:mm:ss.fff");
-            // The text is wrapped in double quotes as well when the line is built. A row starts
-            // like "'yyyy-MM-dd HH:mm:ss.fff'".
-            var timestampForCsv = $"'{fullTimestamp}'";
-            
-            // Format for CSV: Timestamp,Device,DataPoint,Value (1 sample per line)
-            // DataPoint = Slave address (X axis), Value = Sensor reading (Y axis)
-            var csvLine = $"\"{timestampForCsv}\",{deviceName},{dataPoint.X},{dataPoint.Y}{Environment.NewLine}";
-
-            // Append with lock to handle concurrent writes
-            await Task.Run(() =>
+            await _fileLock.WaitAsync();
+            try
             {
-                lock (_fileLock)
+                // Ensure header exists
+                await EnsureCsvHeaderAsync(filePath);
+
+                // Format timestamp with leading apostrophe to force Excel/spreadsheet text mode
+                var fullTimestamp = timestamp.ToString("yyyy-MM-dd HH:mm:ss.fff");
+                // The text is wrapped in double quotes as well when the line is built. A row starts
+                // like "'yyyy-MM-dd HH:mm:ss.fff'".
+                var timestampForCsv = $"'{fullTimestamp}'";
+            
+                // Format for CSV: Timestamp,Device,DataPoint,Value (1 sample per line)
+                // DataPoint = Slave address (X axis), Value = Sensor reading (Y axis)
+                var csvLine = $"\"{timestampForCsv}\",{deviceName},{dataPoint.X},{dataPoint.Y}{Environment.NewLine}";
+
+                // Append under the same lock as the header check
+                await Task.Run(() =>
                 {
                     File.AppendAllText(filePath, csvLine, Encoding.UTF8);
-                }
-            });
+                });
+            }
+            finally
+            {
+                _fileLock.Release();
+            }
         }
         catch (Exception ex)
         {
