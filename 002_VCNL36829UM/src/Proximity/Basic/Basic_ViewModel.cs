@@ -58,7 +58,7 @@ namespace VCNL36829UM.Proximity.Basic
         #endregion
 
         [RelayCommand]
-        public override void SettingSelected(object parameter)
+        public override async void SettingSelected(object parameter)
         {
             try
             {
@@ -127,10 +127,10 @@ namespace VCNL36829UM.Proximity.Basic
                         }
                     }
 
-                    // The register write runs on a worker thread, so its exceptions are not caught
-                    // here and no message box appears for them.
+                    // The register write runs on a worker thread and is awaited, so a failed write
+                    // reaches the catch below and shows a message box.
                     if (_actions.TryGetValue(key, out var act))
-                        Task.Run(act);
+                        await Task.Run(act);
                     else
                         throw new ArgumentException($"Unknown setting key: {key}");
                 }

@@ -176,7 +176,7 @@ namespace VCNL36829UM.Proximity.Interrupt
         }
         // Command for Toggle-like settings
         [RelayCommand]
-        public override void SettingSelected(object parameter)
+        public override async void SettingSelected(object parameter)
         {
             try
             {
@@ -240,7 +240,7 @@ namespace VCNL36829UM.Proximity.Interrupt
                     if (_actions.TryGetValue(parameterValue, out var action))
                     {
                         // Offload blocking sensor call
-                        Task.Run(() => action());
+                        await Task.Run(() => action());
                     }
                     else
                     {

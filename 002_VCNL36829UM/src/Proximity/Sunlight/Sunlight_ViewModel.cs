@@ -53,7 +53,7 @@ namespace VCNL36829UM.Proximity.Sunlight
         }
 
         [RelayCommand]
-        public override void SettingSelected(object parameter)
+        public override async void SettingSelected(object parameter)
         {
             try
             {
@@ -88,7 +88,7 @@ namespace VCNL36829UM.Proximity.Sunlight
                     if (_actions.TryGetValue(actionKey, out var action))
                     {
                         // 비동기 실행 (UI 블로킹 방지)
-                        Task.Run(() =>
+                        await Task.Run(() =>
                         {
                             action();
                         });
