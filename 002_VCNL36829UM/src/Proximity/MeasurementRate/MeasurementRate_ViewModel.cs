@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
@@ -18,6 +19,8 @@ namespace VCNL36829UM.Proximity.MeasurementRate
     {
         private readonly ProxSensor _prox;
         private readonly IMessenger _messenger;
+        // Quick spinner steps write one at a time, in the order they were made.
+        private readonly SemaphoreSlim _psWaitLock = new(1, 1);
 
         [ObservableProperty] private int _pSwaitValue;
         [ObservableProperty] private string _CalculatedValue = " = 2.5 ms";
@@ -37,6 +40,7 @@ namespace VCNL36829UM.Proximity.MeasurementRate
         private async Task SetPSWait()
         {
             // The write is awaited, so a failure inside the Task.Run body also shows a message box.
+            await _psWaitLock.WaitAsync();
             try
             {
                 // Ensure PS-WAIT is within 0-254 and update UI if clamped
@@ -64,6 +68,10 @@ namespace VCNL36829UM.Proximity.MeasurementRate
             catch (Exception e)
             {
                 System.Windows.MessageBox.Show($"Error setting PS-WAIT: {e.Message}");
+            }
+            finally
+            {
+                _psWaitLock.Release();
             }
         }
         [RelayCommand]
