@@ -203,7 +203,7 @@ public class DevicePathTests
         var flags = new List<ushort>();
         bench.Control.SensorInterruptStream.Subscribe(flags.Add);
 
-        bench.Control.ReadInterruptAsync();
+        bench.Control.ReadInterrupt();
 
         Assert.Equal(new ushort[] { 0x0A00 }, flags);
     }

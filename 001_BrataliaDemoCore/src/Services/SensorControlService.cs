@@ -409,10 +409,9 @@ namespace Bratalia.Demo.Core.Services
         }
 
         /// <summary>
-        /// Despite the name this runs synchronously. When neither address flag is set nothing is
-        /// read or published.
+        /// Runs synchronously. When neither address flag is set nothing is read or published.
         /// </summary>
-        public void ReadInterruptAsync()
+        public void ReadInterrupt()
         {
             try
             {

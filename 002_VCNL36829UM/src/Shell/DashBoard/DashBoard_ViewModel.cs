@@ -222,7 +222,7 @@ public partial class DashBoard_ViewModel : ObservableRecipient,
     {
         // Runs on the thread pool so the USB read does not block the UI; results come back through
         // SensorInterruptStream, and exceptions are not observed.
-        _ = Task.Run(() => _proximityDataService.ReadInterruptAsync());
+        _ = Task.Run(() => _proximityDataService.ReadInterrupt());
     }
 
     private void UpdateInterruptStatus(ushort InterruptData)
