@@ -132,7 +132,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
 		public int WriteI2C_Bus(byte select_Slave_Address, byte commandReg, byte[] writeSensorData)
 		{
 			byte[] writeBuffer = new byte[1 + writeSensorData.Length];
-			uint bytesRead = 0, bytesWritten = 0;
+			uint bytesToWrite = 0, bytesWritten = 0;
 			byte[] deviceAddress = new byte[1];
 			// The handle is fetched again from the shared database entry at index 1 on every call,
 			// not the one stored by Init_SensorBratalia.
@@ -150,11 +150,10 @@ namespace Bratalia.Demo.Core.Usb.FT260
 			nint lpBuffer;
 			lpBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(writeBuffer[0]) * writeBuffer.Length);
 			Marshal.Copy(writeBuffer, 0, lpBuffer, writeBuffer.Length);
-			// Despite its name, this holds the number of bytes to write: 1 register byte plus the
-			// payload, so 3 for a two-byte payload.
-			bytesRead = (uint)(1 + writeSensorData.Length);
+			// 1 register byte plus the payload, so 3 for a two-byte payload.
+			bytesToWrite = (uint)(1 + writeSensorData.Length);
 			Status = FT260_I2CMaster_Write(FT260Handle, deviceAddress[0], FT260_I2C_FLAG.FT260_I2C_START_AND_STOP,
-									   lpBuffer, bytesRead, ref bytesWritten);
+									   lpBuffer, bytesToWrite, ref bytesWritten);
 			Marshal.FreeHGlobal(lpBuffer);
 			return (int)Status;
 		}
@@ -164,7 +163,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
 		public UInt16 ReadI2C_Bus(byte select_Slave_Address, byte commandReg)
 		{
 			uint bytesWritten = 0;
-			uint bytesRead = 0;
+			uint bytesToWrite = 0;
 
 			byte[] deviceAddress = new byte[1];
 			byte[] rcvBuffer = new byte[2];
@@ -185,11 +184,11 @@ namespace Bratalia.Demo.Core.Usb.FT260
 			pLpBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(rcvBuffer[0]) * rcvBuffer.Length);//convert bute to int pointer
 
 			Marshal.Copy(lpBuffer, 0, pLpBuffer, lpBuffer.Length);
-			bytesRead = 1; //we are sending one byte
+			bytesToWrite = 1; //we are sending one byte
 
 			//This I2c under sweeting mode: sending a command
 			Status = FT260_I2CMaster_Write(FT260Handle, deviceAddress[0], FT260_I2C_FLAG.FT260_I2C_START,
-				pLpBuffer, bytesRead, ref bytesWritten);
+				pLpBuffer, bytesToWrite, ref bytesWritten);
 
 			// Read the data back from the I2c chain
 			dwBytesToRead = 2;
@@ -213,7 +212,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
 		public byte[] ReadI2C_Bus(byte select_Slave_Address, byte commandReg, int numBytesToRead)
 		{
 			uint bytesWritten = 0;
-			uint bytesRead;
+			uint bytesToWrite;
 			byte[] deviceAddress = new byte[1];
 			byte[] rcvBuffer = new byte[numBytesToRead];
 			byte[] lpBuffer = new byte[1];
@@ -228,12 +227,12 @@ namespace Bratalia.Demo.Core.Usb.FT260
 
 			pLpBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(lpBuffer[0]) * lpBuffer.Length);//convert bute to int pointer
 			Marshal.Copy(lpBuffer, 0, pLpBuffer, lpBuffer.Length);//define the bytes to be written with pointer
-			bytesRead = 1; //we are sending one byte
+			bytesToWrite = 1; //we are sending one byte
 
 			//This I2c under sweeting mode: For Specifc Registers, we send start and stop
 			
 			Status = FT260_I2CMaster_Write(FT260Handle, deviceAddress[0], FT260_I2C_FLAG.FT260_I2C_START,
-				pLpBuffer, bytesRead, ref bytesWritten);
+				pLpBuffer, bytesToWrite, ref bytesWritten);
 			// The one-byte command block is freed and a separate block of the reply size is
 			// allocated for the read.
 			Marshal.FreeHGlobal(pLpBuffer);
@@ -285,7 +284,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
 		public int WriteI2C_Bus_Channel(byte channelNum)
 		{
 			byte[] writeBuffer = new byte[3];
-			uint bytesRead = 0, bytesWritten = 0;
+			uint bytesToWrite = 0, bytesWritten = 0;
 			byte[] deviceAddress = new byte[1];
 			FT260EventHandler_Backup = FT260_DatabaseManager.GetFT260Handler();
 			FT260Handle = FT260EventHandler_Backup[1].FT260EventHandler_Backup;
@@ -295,9 +294,9 @@ namespace Bratalia.Demo.Core.Usb.FT260
 
 			nint lpBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(writeBuffer[0]) * writeBuffer.Length);
 			Marshal.Copy(writeBuffer, 0, lpBuffer, writeBuffer.Length);
-			bytesRead = 1;
+			bytesToWrite = 1;
 			Status = FT260_I2CMaster_Write(FT260Handle, deviceAddress[0], FT260_I2C_FLAG.FT260_I2C_START_AND_STOP,
-									   lpBuffer, bytesRead, ref bytesWritten);
+									   lpBuffer, bytesToWrite, ref bytesWritten);
 			Marshal.FreeHGlobal(lpBuffer);
 			return (int)Status;
 		}
@@ -308,7 +307,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
 		public int WriteI2C_Bus_Channel(byte mux_Slave_Address, byte mux_Channel)
 		{
 			byte[] writeBuffer = new byte[3];
-			uint bytesRead = 0, bytesWritten = 0;
+			uint bytesToWrite = 0, bytesWritten = 0;
 			byte[] deviceAddress = new byte[1];
 			FT260EventHandler_Backup = FT260_DatabaseManager.GetFT260Handler();
 			FT260Handle = FT260EventHandler_Backup[1].FT260EventHandler_Backup;
@@ -318,9 +317,9 @@ namespace Bratalia.Demo.Core.Usb.FT260
 
 			nint lpBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(writeBuffer[0]) * writeBuffer.Length);
 			Marshal.Copy(writeBuffer, 0, lpBuffer, writeBuffer.Length);
-			bytesRead = 1;
+			bytesToWrite = 1;
 			Status = FT260_I2CMaster_Write(FT260Handle, deviceAddress[0], FT260_I2C_FLAG.FT260_I2C_START_AND_STOP,
-									   lpBuffer, bytesRead, ref bytesWritten);
+									   lpBuffer, bytesToWrite, ref bytesWritten);
 			Marshal.FreeHGlobal(lpBuffer);
 			return (int)Status;
 		}
