@@ -95,7 +95,7 @@ public class FT260InitializationService : IDisposable
                 // Initialize database manager and add FT260 handler
                 FT260_DatabaseManager.AddFT260Handler(new FT260_Database
                 {
-                    FT260EventHandler_Backup = _ft260Handler
+                    FT260Handle = _ft260Handler
                 });
 
                 // Validate that FT260 handler was properly stored in database
@@ -219,7 +219,7 @@ public class FT260InitializationService : IDisposable
             }
 
             // A zero handle in slot 1 means the entry is the empty one left by cleanup.
-            if (databaseCheck[1].FT260EventHandler_Backup == IntPtr.Zero)
+            if (databaseCheck[1].FT260Handle == IntPtr.Zero)
             {
                 _logger.LogWarning("FT260 handler is invalid during validation.");
                 return false;

@@ -287,7 +287,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
                         }
                         var db = new FT260_Database()
                         {
-                            FT260EventHandler_Backup = _ft260Handler,
+                            FT260Handle = _ft260Handler,
                         };
                         FT260_DatabaseManager.AddFT260Handler(db);
 
@@ -503,7 +503,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
                 // Index 1 is the first real entry, because index 0 is the blank placeholder that
                 // the cleanup methods and the static initializer put in.
                 var handler = ft260Handler[1];
-                if (handler.FT260EventHandler_Backup == IntPtr.Zero)
+                if (handler.FT260Handle == IntPtr.Zero)
                 {
                     _logger.LogWarning("FT260 handler is invalid during validation");
                     return false;

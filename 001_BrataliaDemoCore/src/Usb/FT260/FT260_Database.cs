@@ -7,6 +7,6 @@ namespace Bratalia.Demo.Core.Usb.FT260
     /// </summary>
     public class FT260_Database
     {
-        public IntPtr FT260EventHandler_Backup { get; set; }
+        public IntPtr FT260Handle { get; set; }
     }
 }

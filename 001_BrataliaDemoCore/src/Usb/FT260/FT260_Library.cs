@@ -16,7 +16,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
 		/// Default multiplexer address used by the one-argument WriteI2C_Bus_Channel overload.
 		/// </summary>
 		public byte Mux_Slave_Address = 0x70;
-		public ObservableCollection<FT260_Database> FT260EventHandler_Backup { get; set; }
+		public ObservableCollection<FT260_Database> FT260Handles { get; set; }
 
 		[DllImport("LibFT260.dll")]
 		private static extern FT260_STATUS FT260_CreateDeviceList(ref uint lpdwNumDevs);
@@ -136,8 +136,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
 			byte[] deviceAddress = new byte[1];
 			// The handle is fetched again from the shared database entry at index 1 on every call,
 			// not the one stored by Init_SensorBratalia.
-			FT260EventHandler_Backup = FT260_DatabaseManager.GetFT260Handler();
-			FT260Handle = FT260EventHandler_Backup[1].FT260EventHandler_Backup;
+			FT260Handles = FT260_DatabaseManager.GetFT260Handler();
+			FT260Handle = FT260Handles[1].FT260Handle;
 
 			deviceAddress[0] = (byte)select_Slave_Address;
 			writeBuffer[0] = (byte)commandReg;
@@ -172,8 +172,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
 			byte LSB;
 
 			uint dwBytesToRead;
-			FT260EventHandler_Backup = FT260_DatabaseManager.GetFT260Handler();
-			FT260Handle = FT260EventHandler_Backup[1].FT260EventHandler_Backup;
+			FT260Handles = FT260_DatabaseManager.GetFT260Handler();
+			FT260Handle = FT260Handles[1].FT260Handle;
 
 			deviceAddress[0] = (byte)select_Slave_Address;
 			lpBuffer[0] = (byte)commandReg;//put read command in outgoing buffer
@@ -218,8 +218,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
 			byte[] lpBuffer = new byte[1];
 			uint lpdwBytesReturned = 0;
 
-			FT260EventHandler_Backup = FT260_DatabaseManager.GetFT260Handler();
-			FT260Handle = FT260EventHandler_Backup[1].FT260EventHandler_Backup;
+			FT260Handles = FT260_DatabaseManager.GetFT260Handler();
+			FT260Handle = FT260Handles[1].FT260Handle;
 
 			deviceAddress[0] = (byte)select_Slave_Address;
 			lpBuffer[0] = (byte)commandReg;//put read command in outgoing buffer
@@ -262,8 +262,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
 			uint dwBytesToRead = 0;
 			uint lpdwBytesReturned = 0;
 
-			FT260EventHandler_Backup = FT260_DatabaseManager.GetFT260Handler();
-			FT260Handle = FT260EventHandler_Backup[1].FT260EventHandler_Backup;
+			FT260Handles = FT260_DatabaseManager.GetFT260Handler();
+			FT260Handle = FT260Handles[1].FT260Handle;
 
 			deviceAddress[0] = (byte)select_Slave_Address;
 			nint lpBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(receivedData[0]) * receivedData.Length);
@@ -286,8 +286,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
 			byte[] writeBuffer = new byte[3];
 			uint bytesToWrite = 0, bytesWritten = 0;
 			byte[] deviceAddress = new byte[1];
-			FT260EventHandler_Backup = FT260_DatabaseManager.GetFT260Handler();
-			FT260Handle = FT260EventHandler_Backup[1].FT260EventHandler_Backup;
+			FT260Handles = FT260_DatabaseManager.GetFT260Handler();
+			FT260Handle = FT260Handles[1].FT260Handle;
 
 			deviceAddress[0] = Mux_Slave_Address;
 			writeBuffer[0] = channelNum;
@@ -309,8 +309,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
 			byte[] writeBuffer = new byte[3];
 			uint bytesToWrite = 0, bytesWritten = 0;
 			byte[] deviceAddress = new byte[1];
-			FT260EventHandler_Backup = FT260_DatabaseManager.GetFT260Handler();
-			FT260Handle = FT260EventHandler_Backup[1].FT260EventHandler_Backup;
+			FT260Handles = FT260_DatabaseManager.GetFT260Handler();
+			FT260Handle = FT260Handles[1].FT260Handle;
 
 			deviceAddress[0] = mux_Slave_Address;
 			writeBuffer[0] = mux_Channel;
@@ -331,8 +331,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
         public byte ReadGPIO2()
         {
             byte pValue = 0;
-            FT260EventHandler_Backup = FT260_DatabaseManager.GetFT260Handler();
-            FT260Handle = FT260EventHandler_Backup[1].FT260EventHandler_Backup;
+            FT260Handles = FT260_DatabaseManager.GetFT260Handler();
+            FT260Handle = FT260Handles[1].FT260Handle;
 
             FT260_SelectGpio2Function(FT260Handle, FT260_GPIO2_Pin.FT260_GPIO2_GPIO);//set pin as gpio2
             FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_2, 0x00);//Set D2 as an input
@@ -345,8 +345,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
         public byte ReadGPIO3()
         {
             byte pValue = 0;
-            FT260EventHandler_Backup = FT260_DatabaseManager.GetFT260Handler();
-            FT260Handle = FT260EventHandler_Backup[1].FT260EventHandler_Backup;
+            FT260Handles = FT260_DatabaseManager.GetFT260Handler();
+            FT260Handle = FT260Handles[1].FT260Handle;
 
             FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_3, 0x00);//Set D3 as an input
             Status = FT260_GPIO_Read(FT260Handle, FT260_GPIO.FT260_GPIO_3, ref pValue);//note *pValue return as returns 1(high) or 0 (low)
@@ -357,8 +357,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
         public byte ReadGPIO4()
         {
             byte pValue = 0;
-            FT260EventHandler_Backup = FT260_DatabaseManager.GetFT260Handler();
-            FT260Handle = FT260EventHandler_Backup[1].FT260EventHandler_Backup;
+            FT260Handles = FT260_DatabaseManager.GetFT260Handler();
+            FT260Handle = FT260Handles[1].FT260Handle;
 
             FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_4, 0x00);//Set D4 as an input
             Status = FT260_GPIO_Read(FT260Handle, FT260_GPIO.FT260_GPIO_4, ref pValue);//note *pValue return as returns 1(high) or 0 (low)
@@ -368,8 +368,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
         public byte ReadGPIO5()
         {
             byte pValue = 0;
-            FT260EventHandler_Backup = FT260_DatabaseManager.GetFT260Handler();
-            FT260Handle = FT260EventHandler_Backup[1].FT260EventHandler_Backup;
+            FT260Handles = FT260_DatabaseManager.GetFT260Handler();
+            FT260Handle = FT260Handles[1].FT260Handle;
 
             FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_5, 0x00);//Set D5 as an input
             Status = FT260_GPIO_Read(FT260Handle, FT260_GPIO.FT260_GPIO_5, ref pValue);//note *pValue return as returns 1(high) or 0 (low)
@@ -379,8 +379,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
         public byte ReadGPIOB()
         {
             byte pValue = 0;
-            FT260EventHandler_Backup = FT260_DatabaseManager.GetFT260Handler();
-            FT260Handle = FT260EventHandler_Backup[1].FT260EventHandler_Backup;
+            FT260Handles = FT260_DatabaseManager.GetFT260Handler();
+            FT260Handle = FT260Handles[1].FT260Handle;
 
             FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_B, 0x00);//Set B as an input
             Status = FT260_GPIO_Read(FT260Handle, FT260_GPIO.FT260_GPIO_B, ref pValue);//note *pValue return as returns 1(high) or 0 (low)
@@ -390,8 +390,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
         public byte ReadGPIOC()
         {
             byte pValue = 0;
-            FT260EventHandler_Backup = FT260_DatabaseManager.GetFT260Handler();
-            FT260Handle = FT260EventHandler_Backup[1].FT260EventHandler_Backup;
+            FT260Handles = FT260_DatabaseManager.GetFT260Handler();
+            FT260Handle = FT260Handles[1].FT260Handle;
 
             FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_C, 0x00);//Set C as an input
             Status = FT260_GPIO_Read(FT260Handle, FT260_GPIO.FT260_GPIO_C, ref pValue);//note *pValue return as returns 1(high) or 0 (low)
@@ -401,8 +401,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
         public byte ReadGPIOD()
         {
             byte pValue = 0;
-            FT260EventHandler_Backup = FT260_DatabaseManager.GetFT260Handler();
-            FT260Handle = FT260EventHandler_Backup[1].FT260EventHandler_Backup;
+            FT260Handles = FT260_DatabaseManager.GetFT260Handler();
+            FT260Handle = FT260Handles[1].FT260Handle;
 
             FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_D, 0x00);//Set D as an input
             Status = FT260_GPIO_Read(FT260Handle, FT260_GPIO.FT260_GPIO_D, ref pValue);//note *pValue return as returns 1(high) or 0 (low)
@@ -412,8 +412,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
         public byte ReadGPIOE()
         {
             byte pValue = 0;
-            FT260EventHandler_Backup = FT260_DatabaseManager.GetFT260Handler();
-            FT260Handle = FT260EventHandler_Backup[1].FT260EventHandler_Backup;
+            FT260Handles = FT260_DatabaseManager.GetFT260Handler();
+            FT260Handle = FT260Handles[1].FT260Handle;
 
             FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_E, 0x00);//Set E as an input
             Status = FT260_GPIO_Read(FT260Handle, FT260_GPIO.FT260_GPIO_E, ref pValue); //note *pValue return as returns 1(high) or 0 (low)
@@ -423,8 +423,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
         public byte ReadGPIOH()
         {
             byte pValue = 0;
-            FT260EventHandler_Backup = FT260_DatabaseManager.GetFT260Handler();
-            FT260Handle = FT260EventHandler_Backup[1].FT260EventHandler_Backup;
+            FT260Handles = FT260_DatabaseManager.GetFT260Handler();
+            FT260Handle = FT260Handles[1].FT260Handle;
 
             FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_H, 0x00);//Set H as an input
             Status = FT260_GPIO_Read(FT260Handle, FT260_GPIO.FT260_GPIO_H, ref pValue);//note *pValue return as returns 1(high) or 0 (low)
@@ -439,8 +439,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
         public void CloseFT260()
         {
 
-            FT260EventHandler_Backup = FT260_DatabaseManager.GetFT260Handler();
-            FT260Handle = FT260EventHandler_Backup[1].FT260EventHandler_Backup;
+            FT260Handles = FT260_DatabaseManager.GetFT260Handler();
+            FT260Handle = FT260Handles[1].FT260Handle;
             Status = FT260_Close(FT260Handle);
         }
 
