@@ -22,10 +22,10 @@ namespace Bratalia.Demo.Core.Products.Base
 
         private static readonly object _i2cLock = new object();
 
-        protected byte[] ReadRegister(byte register,int NumbByte)
+        protected byte[] ReadRegister(byte register,int numBytesToRead)
         {
             lock (_i2cLock)
-            return _usbLibrary.ReadI2C_Bus(SlaveAddress, register, NumbByte);
+            return _usbLibrary.ReadI2C_Bus(SlaveAddress, register, numBytesToRead);
         }
 
         /// <summary>

@@ -53,11 +53,11 @@ namespace Bratalia.Demo.Core.Products.Base
         public byte SlaveAddress { get; set; }
 
 
-        protected byte[] ReadRegister(byte register, int NumbByte)
+        protected byte[] ReadRegister(byte register, int numBytesToRead)
         {
             lock (_i2cLock)
             {
-              return _usbLibrary.ReadI2C_Bus(SlaveAddress, register, NumbByte);
+              return _usbLibrary.ReadI2C_Bus(SlaveAddress, register, numBytesToRead);
             }
         }
 
@@ -155,7 +155,7 @@ namespace Bratalia.Demo.Core.Products.Base
             }
         }
 
-        private void Method_WriteRegister(string fieldName, byte value)
+        private void WriteRegisterByFieldName(string fieldName, byte value)
         {
             // Lookup field info on demand using cache
             string key = typeof(TSensor).FullName + "." + fieldName;
@@ -178,7 +178,7 @@ namespace Bratalia.Demo.Core.Products.Base
             // Strips only an exact leading "SET_", e.g. "SET_PS_GAIN" gives "PS_GAIN"; other
             // caller names are used unchanged as the field name.
             var fieldName = methodName.StartsWith("SET_") ? methodName.Substring(4) : methodName;
-            Method_WriteRegister(fieldName, value);
+            WriteRegisterByFieldName(fieldName, value);
         }
 
         // Resolve field info by reflection on the nested register containers

@@ -41,10 +41,10 @@ namespace Bratalia.Demo.Core.Products.Base
                     // with more than one colon is used as the key unchanged.
                     if (parameterName.Contains(":"))
                     {
-                       var textparas = parameterName.Split(':');
-                       if (textparas.Length == 2)
+                       var parts = parameterName.Split(':');
+                       if (parts.Length == 2)
                        {
-                          actionKey = (textparas[1] == "ON") ? $"{textparas[0]}_EN": $"{textparas[0]}_DIS";
+                          actionKey = (parts[1] == "ON") ? $"{parts[0]}_EN": $"{parts[0]}_DIS";
                        }
                     }
 

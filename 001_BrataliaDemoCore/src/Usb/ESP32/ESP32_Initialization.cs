@@ -2,9 +2,9 @@ using System.IO.Ports;
 
 namespace Bratalia.Demo.Core.Usb.ESP32;
 
-public class ESP32_Initialization(ESP32_Protocol eSP32_Protocol)
+public class ESP32_Initialization(ESP32_Protocol protocol)
 {
-    private readonly ESP32_Protocol _protocol = eSP32_Protocol ?? throw new ArgumentNullException(nameof(eSP32_Protocol));
+    private readonly ESP32_Protocol _protocol = protocol ?? throw new ArgumentNullException(nameof(protocol));
 
     /// <summary>
     /// Any failure listing ports yields an empty array instead of an exception.
