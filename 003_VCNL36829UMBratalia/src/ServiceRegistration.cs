@@ -124,23 +124,23 @@ public static class ServiceRegistration
         logger.LogInformation("USB Protocol FT260_Library registration completed.");
 
         // Register IUsbLibrary interface with FT260_Protocol implementation
-        logger.LogInformation("Registering II2CProtocol interface with FT260II2CProtocol implementation...");
+        logger.LogInformation("Registering IUsbLibrary interface with FT260_Protocol implementation...");
         // The protocol wraps whichever FT260_Library the container resolves, i.e. the instance
         // from the factory just above.
         services.AddSingleton<IUsbLibrary>(provider =>
         {
             var protocolLogger = provider.GetService<ILogger<FT260_Protocol>>();
-            protocolLogger?.LogInformation("Creating FT260II2CProtocol instance...");
+            protocolLogger?.LogInformation("Creating FT260_Protocol instance...");
 
             protocolLogger?.LogInformation("Retrieving USB Protocol FT260_Library dependency...");
             var library = provider.GetRequiredService<FT260_Library>();
             protocolLogger?.LogInformation("USB Protocol FT260_Library dependency retrieved successfully.");
 
             var protocol = new FT260_Protocol(library);
-            protocolLogger?.LogInformation("FT260II2CProtocol instance created successfully.");
+            protocolLogger?.LogInformation("FT260_Protocol instance created successfully.");
             return protocol;
         });
-        logger.LogInformation("II2CProtocol interface registration completed.");
+        logger.LogInformation("IUsbLibrary interface registration completed.");
 
         logger.LogInformation("=== FT260 services registration completed successfully ===");
 

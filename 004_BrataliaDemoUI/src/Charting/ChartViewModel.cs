@@ -351,9 +351,9 @@ namespace Bratalia.Demo.UI.Charting
                                     {
                                         try
                                         {
-                                            foreach (var (points, times) in dataToSave)
+                                            foreach (var (point, pointTimestamp) in dataToSave)
                                             {
-                                                await _dataExportService.AppendDataAsync(slaveAddress, points, times);
+                                                await _dataExportService.AppendDataAsync(slaveAddress, point, pointTimestamp);
                                             }
                                         }
                                         catch (Exception ex)

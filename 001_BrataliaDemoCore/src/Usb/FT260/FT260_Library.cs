@@ -323,7 +323,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
 			Marshal.FreeHGlobal(lpBuffer);
 			return (int)Status;
 		}
-        #region FT260Libary
+        #region FT260Library
         /// <summary>
         /// Pin 2 is given the GPIO function before each read; the other pin readers only set
         /// direction.

@@ -23,7 +23,7 @@ namespace VCNL36829UM.Proximity.MeasurementRate
         private readonly SemaphoreSlim _psWaitLock = new(1, 1);
 
         [ObservableProperty] private int _pSwaitValue;
-        [ObservableProperty] private string _CalculatedValue = " = 2.5 ms";
+        [ObservableProperty] private string _calculatedValue = " = 2.5 ms";
         [ObservableProperty] private double _readingIntervalValue = 100;
         [ObservableProperty] private bool _isReadingSpeedEnabled = true;
 
