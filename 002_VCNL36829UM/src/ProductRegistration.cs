@@ -53,13 +53,13 @@ namespace VCNL36829UM
             // Register proximity sensor - Using factory method to pass dependencies
             services.AddSingleton<ProxSensor>(provider =>
             {
-                // A factory is used because the constructor also needs a plain number, 96, which
-                // the container cannot supply by itself.
+                // A factory is used because the constructor also needs the first sensor's address,
+                // which the container cannot supply by itself.
                 var usbLibrary = provider.GetRequiredService<Bratalia.Demo.Core.Usb.Abstractions.IUsbLibrary>();
                 var configService = provider.GetRequiredService<IGenericConfigurationService<RegisterTable>>();
                 // The configuration service passed here is the same singleton that
                 // InitializationConfigProvider wraps, so both see the same settings.
-                return new ProxSensor(usbLibrary, configService, 96);
+                return new ProxSensor(usbLibrary, configService, (byte)RegisterTable.SLAVE_ADDRESS_STATE.SLAVE_ADDRESS_0X60);
             });
 
             // Register Initialization

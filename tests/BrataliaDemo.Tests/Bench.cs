@@ -47,7 +47,7 @@ internal sealed class Bench
         Assert.True(await bench.Manager.StartAsync());
         bench.Library = new FT260_Library();
         bench.Store = new GenericConfigurationService<RegisterTable>();
-        bench.Prox = new ProxSensor(new FT260_Protocol(bench.Library), bench.Store, 96);
+        bench.Prox = new ProxSensor(new FT260_Protocol(bench.Library), bench.Store, (byte)RegisterTable.SLAVE_ADDRESS_STATE.SLAVE_ADDRESS_0X60);
         bench.Initialization = new Initialization(bench.Prox, new VCNL36829UM.InitializationConfigProvider(bench.Store));
         bench.Control = new SensorControlService(new VCNL36829UMDevice(bench.Prox, bench.Initialization));
         return bench;

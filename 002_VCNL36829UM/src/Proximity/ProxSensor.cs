@@ -23,10 +23,10 @@ public class ProxSensor : SensorBase<RegisterTable>
         => WriteRegister((byte)psCal, nameof(SET_PS_CAL));
 
     /// <summary>
-    /// Fixed bit pattern requests one measurement; it is used for single-trigger reads.
+    /// PS_TRIG_EN requests one measurement; it is used for single-trigger reads.
     /// </summary>
     public void SET_PS_TRIG()
-        => WriteRegister(0b00100000, nameof(SET_PS_TRIG));
+        => WriteRegister((byte)RegisterTable.PS_CONF1.Low.PS_TRIG.PS_TRIG_EN, nameof(SET_PS_TRIG));
 
     public void SET_PS_MODE(RegisterTable.PS_CONF1.Low.PS_MODE mode)
         => WriteRegister((byte)mode, nameof(SET_PS_MODE));

@@ -281,7 +281,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
                         _logger.LogInformation("Init_SensorBratalia called, handler: {Handler}", _ft260Handler);
 
                         // Check initialization status
-                        if ((int)_ft260Library.Status != 0)
+                        if (_ft260Library.Status != FT260_Library.FT260_STATUS.FT260_OK)
                         {
                             throw new InvalidOperationException($"FT260 initialization failed with status: {_ft260Library.Status}");
                         }

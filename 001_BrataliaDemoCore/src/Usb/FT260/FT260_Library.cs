@@ -119,7 +119,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
 			// calls that follow do not take effect on it.
 			FT260_SelectGpioAFunction(FT260Handle, FT260_GPIOA_Pin.FT260_GPIOA_GPIO);
 
-			FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_A, 1); //set pin as outpute
+			FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_A, (byte)FT260_GPIO_DIR.FT260_GPIO_OUT); //set pin as outpute
 			FT260_GPIO_Write(FT260Handle, FT260_GPIO.FT260_GPIO_A, 1); //set pin as high
 
 			return FT260Handle;
@@ -335,7 +335,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
             FT260Handle = FT260Handles[1].FT260Handle;
 
             FT260_SelectGpio2Function(FT260Handle, FT260_GPIO2_Pin.FT260_GPIO2_GPIO);//set pin as gpio2
-            FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_2, 0x00);//Set D2 as an input
+            FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_2, (byte)FT260_GPIO_DIR.FT260_GPIO_IN);//Set D2 as an input
             // Value is 1 for high and 0 for low; a failed read leaves it at 0, and only Status
             // shows the failure.
             Status = FT260_GPIO_Read(FT260Handle, FT260_GPIO.FT260_GPIO_2, ref pValue);//note *pValue return as returns 1(high) or 0 (low)
@@ -348,7 +348,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
             FT260Handles = FT260_DatabaseManager.GetFT260Handler();
             FT260Handle = FT260Handles[1].FT260Handle;
 
-            FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_3, 0x00);//Set D3 as an input
+            FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_3, (byte)FT260_GPIO_DIR.FT260_GPIO_IN);//Set D3 as an input
             Status = FT260_GPIO_Read(FT260Handle, FT260_GPIO.FT260_GPIO_3, ref pValue);//note *pValue return as returns 1(high) or 0 (low)
 
             return pValue;
@@ -360,7 +360,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
             FT260Handles = FT260_DatabaseManager.GetFT260Handler();
             FT260Handle = FT260Handles[1].FT260Handle;
 
-            FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_4, 0x00);//Set D4 as an input
+            FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_4, (byte)FT260_GPIO_DIR.FT260_GPIO_IN);//Set D4 as an input
             Status = FT260_GPIO_Read(FT260Handle, FT260_GPIO.FT260_GPIO_4, ref pValue);//note *pValue return as returns 1(high) or 0 (low)
 
             return pValue;
@@ -371,7 +371,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
             FT260Handles = FT260_DatabaseManager.GetFT260Handler();
             FT260Handle = FT260Handles[1].FT260Handle;
 
-            FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_5, 0x00);//Set D5 as an input
+            FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_5, (byte)FT260_GPIO_DIR.FT260_GPIO_IN);//Set D5 as an input
             Status = FT260_GPIO_Read(FT260Handle, FT260_GPIO.FT260_GPIO_5, ref pValue);//note *pValue return as returns 1(high) or 0 (low)
 
             return pValue;
@@ -382,7 +382,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
             FT260Handles = FT260_DatabaseManager.GetFT260Handler();
             FT260Handle = FT260Handles[1].FT260Handle;
 
-            FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_B, 0x00);//Set B as an input
+            FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_B, (byte)FT260_GPIO_DIR.FT260_GPIO_IN);//Set B as an input
             Status = FT260_GPIO_Read(FT260Handle, FT260_GPIO.FT260_GPIO_B, ref pValue);//note *pValue return as returns 1(high) or 0 (low)
 
             return pValue;
@@ -393,7 +393,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
             FT260Handles = FT260_DatabaseManager.GetFT260Handler();
             FT260Handle = FT260Handles[1].FT260Handle;
 
-            FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_C, 0x00);//Set C as an input
+            FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_C, (byte)FT260_GPIO_DIR.FT260_GPIO_IN);//Set C as an input
             Status = FT260_GPIO_Read(FT260Handle, FT260_GPIO.FT260_GPIO_C, ref pValue);//note *pValue return as returns 1(high) or 0 (low)
 
             return pValue;
@@ -404,7 +404,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
             FT260Handles = FT260_DatabaseManager.GetFT260Handler();
             FT260Handle = FT260Handles[1].FT260Handle;
 
-            FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_D, 0x00);//Set D as an input
+            FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_D, (byte)FT260_GPIO_DIR.FT260_GPIO_IN);//Set D as an input
             Status = FT260_GPIO_Read(FT260Handle, FT260_GPIO.FT260_GPIO_D, ref pValue);//note *pValue return as returns 1(high) or 0 (low)
 
             return pValue;
@@ -415,7 +415,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
             FT260Handles = FT260_DatabaseManager.GetFT260Handler();
             FT260Handle = FT260Handles[1].FT260Handle;
 
-            FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_E, 0x00);//Set E as an input
+            FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_E, (byte)FT260_GPIO_DIR.FT260_GPIO_IN);//Set E as an input
             Status = FT260_GPIO_Read(FT260Handle, FT260_GPIO.FT260_GPIO_E, ref pValue); //note *pValue return as returns 1(high) or 0 (low)
 
             return pValue;
@@ -426,7 +426,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
             FT260Handles = FT260_DatabaseManager.GetFT260Handler();
             FT260Handle = FT260Handles[1].FT260Handle;
 
-            FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_H, 0x00);//Set H as an input
+            FT260_GPIO_SetDir(FT260Handle, FT260_GPIO.FT260_GPIO_H, (byte)FT260_GPIO_DIR.FT260_GPIO_IN);//Set H as an input
             Status = FT260_GPIO_Read(FT260Handle, FT260_GPIO.FT260_GPIO_H, ref pValue);//note *pValue return as returns 1(high) or 0 (low)
 
             return pValue;
