@@ -139,8 +139,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
 			FT260Handles = FT260_DatabaseManager.GetFT260Handler();
 			FT260Handle = FT260Handles[1].FT260Handle;
 
-			deviceAddress[0] = (byte)select_Slave_Address;
-			writeBuffer[0] = (byte)commandReg;
+			deviceAddress[0] = select_Slave_Address;
+			writeBuffer[0] = commandReg;
 
 			for (int i = 0; i < writeSensorData.Length; i++)
 			{
@@ -175,8 +175,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
 			FT260Handles = FT260_DatabaseManager.GetFT260Handler();
 			FT260Handle = FT260Handles[1].FT260Handle;
 
-			deviceAddress[0] = (byte)select_Slave_Address;
-			lpBuffer[0] = (byte)commandReg;//put read command in outgoing buffer
+			deviceAddress[0] = select_Slave_Address;
+			lpBuffer[0] = commandReg;//put read command in outgoing buffer
 			nint pLpBuffer;//pointer to write byte
 
 			// One two-byte unmanaged block serves for both the outgoing register byte and the
@@ -221,8 +221,8 @@ namespace Bratalia.Demo.Core.Usb.FT260
 			FT260Handles = FT260_DatabaseManager.GetFT260Handler();
 			FT260Handle = FT260Handles[1].FT260Handle;
 
-			deviceAddress[0] = (byte)select_Slave_Address;
-			lpBuffer[0] = (byte)commandReg;//put read command in outgoing buffer
+			deviceAddress[0] = select_Slave_Address;
+			lpBuffer[0] = commandReg;//put read command in outgoing buffer
 			nint pLpBuffer;//pointer to write byte
 
 			pLpBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(lpBuffer[0]) * lpBuffer.Length);//convert bute to int pointer
@@ -265,7 +265,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
 			FT260Handles = FT260_DatabaseManager.GetFT260Handler();
 			FT260Handle = FT260Handles[1].FT260Handle;
 
-			deviceAddress[0] = (byte)select_Slave_Address;
+			deviceAddress[0] = select_Slave_Address;
 			nint lpBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(receivedData[0]) * receivedData.Length);
 
 			dwBytesToRead = 6;

@@ -311,7 +311,7 @@ namespace VCNL36829UM.Shell.Window
             // disconnected state.
             if (FT260Manager.IsFT260Detected == true)
             {
-                this.SystemStatusColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF13E63E"))!;
+                this.SystemStatusColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF13E63E"));
                 this.SystemStatusText = "Info : Device Connected";
             }
         }
@@ -340,7 +340,7 @@ namespace VCNL36829UM.Shell.Window
                 {
                     if (message.IsConnected == true)
                     {
-                        this.SystemStatusColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF13E63E"))!;
+                        this.SystemStatusColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF13E63E"));
                         this.SystemStatusText = "Info : Device Connected";
                     }
                     else
