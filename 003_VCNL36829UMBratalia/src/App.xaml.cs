@@ -43,8 +43,7 @@ public partial class App : System.Windows.Application
         var mainWindow = _serviceProvider.GetRequiredService<DemoWindow>();
         // The view model is resolved separately and attached here, so DemoWindow itself does not
         // need it injected to bind.
-        var viewModel = _serviceProvider.GetRequiredService<DemoWindow_ViewModel>();
-        mainWindow.DataContext = viewModel;
+        mainWindow.DataContext = _serviceProvider.GetRequiredService<DemoWindow_ViewModel>();
         mainWindow.Show();
     }
 

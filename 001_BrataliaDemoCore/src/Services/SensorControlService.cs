@@ -80,8 +80,7 @@ namespace Bratalia.Demo.Core.Services
         public void Receive(ReadingIntervalChanged message)
         {
             // 确保间隔不小于最小值
-            double newInterval = Math.Max(10, message.IntervalInMs);
-            _readingIntervalMs = newInterval;
+            _readingIntervalMs = Math.Max(10, message.IntervalInMs);
 
             _logger.LogInformation($"Reading interval changed to: {_readingIntervalMs}ms");
 
@@ -130,10 +129,9 @@ namespace Bratalia.Demo.Core.Services
                 _cancellationTokenSource = new CancellationTokenSource();
 
                 // 创建定时器
-                var interval = TimeSpan.FromMilliseconds(_readingIntervalMs);
                 // The interval is read once here; a later change applies only through
                 // RestartTimerWithNewIntervalAsync.
-                _timer = new PeriodicTimer(interval);
+                _timer = new PeriodicTimer(TimeSpan.FromMilliseconds(_readingIntervalMs));
 
                 // 启动定时器任务
                 _backgroundTask = Task.Run(() =>
@@ -351,8 +349,7 @@ namespace Bratalia.Demo.Core.Services
 
                 // 创建新的取消令牌和定时器
                 _cancellationTokenSource = new CancellationTokenSource();
-                var interval = TimeSpan.FromMilliseconds(_readingIntervalMs);
-                _timer = new PeriodicTimer(interval);
+                _timer = new PeriodicTimer(TimeSpan.FromMilliseconds(_readingIntervalMs));
 
                 // 根据当前选择确定从地址
                 byte selectedSlaveAddress = 0x60;

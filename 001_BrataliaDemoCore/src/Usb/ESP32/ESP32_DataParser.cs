@@ -50,13 +50,11 @@ public class ESP32_DataParser
             byteList.Add((byte)(val >> 8));
         }
 
-        byte[] data = byteList.ToArray();
-
         // Only Data is filled; the address and register parsed above are not copied into the
         // result.
         return new ParseResult
         {
-            Data = data
+            Data = byteList.ToArray()
         };
     }
 }

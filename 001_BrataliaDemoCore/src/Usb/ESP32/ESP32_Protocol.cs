@@ -42,8 +42,7 @@ namespace Bratalia.Demo.Core.Usb.ESP32
                 lock (_commandLock)
                 {
                     _pendingRead = new TaskCompletionSource<byte[]>();
-                    string commandRead = $"R\t{numBytesToRead}\t{deviceAddress:X2}\t{register:X2}\n";
-                    SendLine(commandRead);
+                    SendLine($"R\t{numBytesToRead}\t{deviceAddress:X2}\t{register:X2}\n");
                 }
 
                 try
@@ -97,8 +96,7 @@ namespace Bratalia.Demo.Core.Usb.ESP32
                         commandWrite.Append($"\t{writeData[i]:X2}");
                     }
                     commandWrite.Append("\n");
-                    var command = commandWrite.ToString();
-                    SendLine(command);
+                    SendLine(commandWrite.ToString());
                 }
 
                 // Waited for outside the command lock, so DataReceived can take it; the reply is not

@@ -285,11 +285,10 @@ namespace Bratalia.Demo.Core.Usb.FT260
                         {
                             throw new InvalidOperationException($"FT260 initialization failed with status: {_ft260Library.Status}");
                         }
-                        var db = new FT260_Database()
+                        FT260_DatabaseManager.AddFT260Handler(new FT260_Database()
                         {
                             FT260Handle = _ft260Handler,
-                        };
-                        FT260_DatabaseManager.AddFT260Handler(db);
+                        });
 
                         // Verify the handler was added to database
                         if (FT260_DatabaseManager.GetFT260Handler().Count < 2)
@@ -502,8 +501,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
 
                 // Index 1 is the first real entry, because index 0 is the blank placeholder that
                 // the cleanup methods and the static initializer put in.
-                var handler = ft260Handler[1];
-                if (handler.FT260Handle == IntPtr.Zero)
+                if (ft260Handler[1].FT260Handle == IntPtr.Zero)
                 {
                     _logger.LogWarning("FT260 handler is invalid during validation");
                     return false;

@@ -169,7 +169,6 @@ namespace Bratalia.Demo.Core.Usb.FT260
 			byte[] rcvBuffer = new byte[2];
 			byte[] lpBuffer = new byte[1];
 			uint lpdwBytesReturned = 0;
-			byte LSB;
 
 			uint dwBytesToRead;
 			FT260Handles = FT260_DatabaseManager.GetFT260Handler();
@@ -201,8 +200,7 @@ namespace Bratalia.Demo.Core.Usb.FT260
 			Marshal.Copy(pLpBuffer, rcvBuffer, 0, (int)dwBytesToRead);
 			Marshal.FreeHGlobal(pLpBuffer);
 
-			LSB = rcvBuffer[0];
-			return (UInt16)((rcvBuffer[1] << 8) | LSB);
+			return (UInt16)((rcvBuffer[1] << 8) | rcvBuffer[0]);
 		}
 
 		/// <summary>

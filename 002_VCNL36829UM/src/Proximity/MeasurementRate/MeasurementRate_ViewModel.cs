@@ -53,10 +53,9 @@ namespace VCNL36829UM.Proximity.MeasurementRate
                 }
 
                 // Calculate the resulting wait time
-                double calculated = (2.5 * (clampedValue + 1));
                 // The period is one step longer than the register value: 0 gives 2.5 ms, 254 gives
                 // 637.5 ms. The initial text matches a value of 0.
-                CalculatedValue = $" = {calculated:F1} ms";
+                CalculatedValue = $" = {2.5 * (clampedValue + 1):F1} ms";
 
                 // Set PS-WAIT WITHOUT blocking the UI
                 await Task.Run(() =>

@@ -185,35 +185,26 @@ namespace VCNL36829UM.Shell.Window
         private void PreloadAllViews(IServiceProvider serviceProvider)
         {
             // Proximity 관련 View 사전 로드
-            var proximityTabView = serviceProvider.GetRequiredService<ProximityTab_View>();
             // The ProximityTab view is the only main view; the others go into the sub view cache
             // keyed by their view model type.
-            _mainViewCache[typeof(ProximityTab_ViewModel)] = proximityTabView;
+            _mainViewCache[typeof(ProximityTab_ViewModel)] = serviceProvider.GetRequiredService<ProximityTab_View>();
 
-            var slaveAddressView = serviceProvider.GetRequiredService<SlaveAddress_View>();
-            _subViewCache[typeof(SlaveAddress_ViewModel)] = slaveAddressView;
+            _subViewCache[typeof(SlaveAddress_ViewModel)] = serviceProvider.GetRequiredService<SlaveAddress_View>();
 
-            var basicView = serviceProvider.GetRequiredService<Basic_View>();
-            _subViewCache[typeof(Basic_ViewModel)] = basicView;
+            _subViewCache[typeof(Basic_ViewModel)] = serviceProvider.GetRequiredService<Basic_View>();
 
-            var detectorView = serviceProvider.GetRequiredService<Detector_View>();
-            _subViewCache[typeof(Detector_ViewModel)] = detectorView;
+            _subViewCache[typeof(Detector_ViewModel)] = serviceProvider.GetRequiredService<Detector_View>();
 
-            var emitterView = serviceProvider.GetRequiredService<Emitter_View>();
-            _subViewCache[typeof(Emitter_ViewModel)] = emitterView;
+            _subViewCache[typeof(Emitter_ViewModel)] = serviceProvider.GetRequiredService<Emitter_View>();
 
-            var measurementRateView = serviceProvider.GetRequiredService<MeasurementRate_View>();
-            _subViewCache[typeof(MeasurementRate_ViewModel)] = measurementRateView;
+            _subViewCache[typeof(MeasurementRate_ViewModel)] = serviceProvider.GetRequiredService<MeasurementRate_View>();
 
 
-            var interruptView = serviceProvider.GetRequiredService<Interrupt_View>();
-            _subViewCache[typeof(Interrupt_ViewModel)] = interruptView;
+            _subViewCache[typeof(Interrupt_ViewModel)] = serviceProvider.GetRequiredService<Interrupt_View>();
 
-            var sunlightView = serviceProvider.GetRequiredService<Sunlight_View>();
-            _subViewCache[typeof(Sunlight_ViewModel)] = sunlightView;
+            _subViewCache[typeof(Sunlight_ViewModel)] = serviceProvider.GetRequiredService<Sunlight_View>();
 
-            var cancellationView = serviceProvider.GetRequiredService<Cancellation_View>();
-            _subViewCache[typeof(Cancellation_ViewModel)] = cancellationView;
+            _subViewCache[typeof(Cancellation_ViewModel)] = serviceProvider.GetRequiredService<Cancellation_View>();
 
         }
 
@@ -221,29 +212,21 @@ namespace VCNL36829UM.Shell.Window
         {
             // Keys must match the types the navigation service raises, since lookups use
             // e.ViewModel.GetType().
-            var slaveAddressViewModel = serviceProvider.GetRequiredService<SlaveAddress_ViewModel>();
-            _subViewModelCache[typeof(SlaveAddress_ViewModel)] = slaveAddressViewModel;
+            _subViewModelCache[typeof(SlaveAddress_ViewModel)] = serviceProvider.GetRequiredService<SlaveAddress_ViewModel>();
 
-            var basicViewModel = serviceProvider.GetRequiredService<Basic_ViewModel>();
-            _subViewModelCache[typeof(Basic_ViewModel)] = basicViewModel;
+            _subViewModelCache[typeof(Basic_ViewModel)] = serviceProvider.GetRequiredService<Basic_ViewModel>();
 
-            var detectorViewModel = serviceProvider.GetRequiredService<Detector_ViewModel>();
-            _subViewModelCache[typeof(Detector_ViewModel)] = detectorViewModel;
+            _subViewModelCache[typeof(Detector_ViewModel)] = serviceProvider.GetRequiredService<Detector_ViewModel>();
 
-            var emitterViewModel = serviceProvider.GetRequiredService<Emitter_ViewModel>();
-            _subViewModelCache[typeof(Emitter_ViewModel)] = emitterViewModel;
+            _subViewModelCache[typeof(Emitter_ViewModel)] = serviceProvider.GetRequiredService<Emitter_ViewModel>();
 
-            var measurementRateViewModel = serviceProvider.GetRequiredService<MeasurementRate_ViewModel>();
-            _subViewModelCache[typeof(MeasurementRate_ViewModel)] = measurementRateViewModel;
+            _subViewModelCache[typeof(MeasurementRate_ViewModel)] = serviceProvider.GetRequiredService<MeasurementRate_ViewModel>();
 
-            var interruptViewModel = serviceProvider.GetRequiredService<Interrupt_ViewModel>();
-            _subViewModelCache[typeof(Interrupt_ViewModel)] = interruptViewModel;
+            _subViewModelCache[typeof(Interrupt_ViewModel)] = serviceProvider.GetRequiredService<Interrupt_ViewModel>();
 
-            var sunlightViewModel = serviceProvider.GetRequiredService<Sunlight_ViewModel>();
-            _subViewModelCache[typeof(Sunlight_ViewModel)] = sunlightViewModel;
+            _subViewModelCache[typeof(Sunlight_ViewModel)] = serviceProvider.GetRequiredService<Sunlight_ViewModel>();
 
-            var cancellationViewModel = serviceProvider.GetRequiredService<Cancellation_ViewModel>();
-            _subViewModelCache[typeof(Cancellation_ViewModel)] = cancellationViewModel;
+            _subViewModelCache[typeof(Cancellation_ViewModel)] = serviceProvider.GetRequiredService<Cancellation_ViewModel>();
 
 
 
