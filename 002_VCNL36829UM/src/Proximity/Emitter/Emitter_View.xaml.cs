@@ -14,11 +14,6 @@ namespace VCNL36829UM.Proximity.Emitter
     public partial class Emitter_View : UserControl
     {
         /// <summary>
-        /// Declared alongside _instanceId but never assigned or read by this constructor.
-        /// </summary>
-        private static int _instanceCount;
-        private readonly int _instanceId;
-        /// <summary>
         /// This control has no code of its own; its XAML bindings resolve against whatever
         /// DataContext it is given.
         /// </summary>

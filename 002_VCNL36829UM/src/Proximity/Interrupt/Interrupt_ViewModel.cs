@@ -69,7 +69,6 @@ namespace VCNL36829UM.Proximity.Interrupt
             _prox = prox ?? throw new ArgumentNullException(nameof(prox));
             _messenger = messenger ?? throw new ArgumentNullException(nameof(messenger));
             ConfigureActions();
-            _messenger = messenger;
         }
 
         protected override void ConfigureActions()
@@ -162,12 +161,6 @@ namespace VCNL36829UM.Proximity.Interrupt
             {
                 _prox.SET_PS_PERS(RegisterTable.PS_CONF1.High.PS_PERS.PS_PERS_3);
             };
-            _actions["PS_PERS4"] = () =>
-            {
-                _prox.SET_PS_PERS(RegisterTable.PS_CONF1.High.PS_PERS.PS_PERS_4);
-            };
-            // Assigning the same key again replaces the earlier entry, so "PS_PERS4" holds one
-            // action.
             _actions["PS_PERS4"] = () =>
             {
                 _prox.SET_PS_PERS(RegisterTable.PS_CONF1.High.PS_PERS.PS_PERS_4);
