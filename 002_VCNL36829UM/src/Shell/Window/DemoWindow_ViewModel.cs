@@ -70,7 +70,7 @@ namespace VCNL36829UM.Shell.Window
             ChartViewModel chartViewModel,
             ChartViewModel unifiedChartViewModel,
             DashBoard_ViewModel dashBoardViewModel,
-            IServiceProvider serviceProvider) // ✅ IServiceProvider를 주입받아 모든 뷰를 미리 초기화해야함.
+            IServiceProvider serviceProvider) // IServiceProvider를 주입받아 모든 뷰를 미리 초기화해야함.
         {
             _navigationService = navigationService;
             _chartViewModel = chartViewModel;
@@ -79,7 +79,7 @@ namespace VCNL36829UM.Shell.Window
 
             // Views and view models are resolved once here, so every later navigation reuses the
             // same instances instead of building new ones.
-            PreloadAllViews(serviceProvider); // ✅ 모든 View & ViewModel을 초기화
+            PreloadAllViews(serviceProvider); // 모든 View & ViewModel을 초기화
             PreloadAllViewModels(serviceProvider);
 
             // Handlers are attached before the first NavigateTo so the initial ProximityTab view
@@ -88,7 +88,7 @@ namespace VCNL36829UM.Shell.Window
             _navigationService.SubViewModelChanged += OnSubViewModelChanged;
 
 
-            _navigationService.NavigateTo<ProximityTab_ViewModel>(); // ✅ 초기 화면 설정 (ProximityTab_View)
+            _navigationService.NavigateTo<ProximityTab_ViewModel>(); // 초기 화면 설정 (ProximityTab_View)
 
             ThemeService.ThemeChanged += OnThemeChanged; // Theme 변경 이벤트 구독
 
